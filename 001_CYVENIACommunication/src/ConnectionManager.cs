@@ -11,6 +11,7 @@ namespace CYVENIA.Communication
 	{
 		List<Hub> connections = new List<Hub>();
 		Dictionary<string, ILink> links = new Dictionary<string,ILink>();
+		Dictionary<string, string> instruments = new Dictionary<string, string>();
 
 		public ILink this[string title]
 		{
@@ -46,9 +47,53 @@ namespace CYVENIA.Communication
 			return connections.GetEnumerator();
 		}
 
+		// Writes the connections in the form that Init reads.
 		public void Save(string xmlfile)
 		{
-			throw new NotImplementedException();
+			XmlDocument doc = new XmlDocument();
+			XmlElement root = doc.CreateElement("connections");
+			doc.AppendChild(root);
+			foreach (Hub hub in connections)
+			{
+				XmlElement connection = doc.CreateElement("connection");
+				SerialPort serial = hub as SerialPort;
+				if (serial != null)
+				{
+					connection.SetAttribute("type", "Serial Port");
+					connection.SetAttribute("name", serial.PortName);
+					connection.SetAttribute("rate", serial.BaudRate.ToString());
+				}
+				else
+				{
+					string address = hub.ToString();
+					connection.SetAttribute("type", "TCP Client");
+					connection.SetAttribute("ip", address.Substring(0, address.LastIndexOf(':')));
+					connection.SetAttribute("port", address.Substring(address.LastIndexOf(':') + 1));
+				}
+				foreach (KeyValuePair<string, ILink> link in links)
+					if (link.Value == hub)
+						connection.SetAttribute("title", link.Key);
+				foreach (Channel channel in hub.Channels)
+				{
+					XmlElement channelElement = null;
+					foreach (KeyValuePair<string, ILink> link in links)
+						if (link.Value == channel)
+						{
+							if (channelElement == null)
+							{
+								channelElement = doc.CreateElement("channel");
+								channelElement.SetAttribute("index", channel.Index.ToString());
+								connection.AppendChild(channelElement);
+							}
+							XmlElement device = doc.CreateElement("device");
+							device.SetAttribute("title", link.Key);
+							device.SetAttribute("instrument", instruments[link.Key]);
+							channelElement.AppendChild(device);
+						}
+				}
+				root.AppendChild(connection);
+			}
+			doc.Save(xmlfile);
 		}
 
 		public void Init(string xmlfile)
@@ -73,6 +118,7 @@ namespace CYVENIA.Communication
 								string title = Device.Attributes["title"].Value;
 								string instrument = Device.Attributes["instrument"].Value;
 								links.Add(title, p.Channels[Int32.Parse(index)]);
+								instruments.Add(title, instrument);
 							}
 						}
 					connections.Add(p);

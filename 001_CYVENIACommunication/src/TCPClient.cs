@@ -109,7 +109,7 @@ namespace CYVENIA.Communication
 			if (crc == Custom.CRC16(buffer, index, size))
 			{
 				int channel = buffer[index + 2]; // first payload byte
-				byte[] data = new byte[size - 8];
+				byte[] data = new byte[size - 3];
 				Array.Copy(buffer, index + 3, data, 0, data.Length);
 				return new Packet(data, channel);
 			}

@@ -13,6 +13,7 @@ namespace CYVENIA.Meteo.Service
 		protected int period = 0;
 		protected int countPeriod = 0;
 		protected Queue<T> h = new Queue<T>();
+		protected Queue<T> s_measurings { get { return h; } }
 	
 
 		public Instrument()
