@@ -24,7 +24,7 @@ namespace CYVENIA.Meteo.D6257
             this.iView = iView;
             LoadFromElement(xmlElement);
         }
-        public void Closse()
+        public override void Close()
         {
             // If the sun is still shining at shutdown, an end-of-sunshine record is written so the
             // last interval is closed.

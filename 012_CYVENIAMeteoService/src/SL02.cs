@@ -120,6 +120,7 @@ namespace CYVENIA.Meteo.Service
             Correct = 0,
             SerData = 1,
             NegValue = 8,
+            SensorIsOvertemp = 2,
             TimeOut = 16
         }
 

@@ -68,12 +68,12 @@ namespace CYVENIA.Meteo.D6266
 		{
 			
 			if (!State.HasValue) return "";
-			if (State == SL03.State.НормальнаяРабота)
+			if (State == SL03.State.Correct)
 				return "Исправен";
 			else
-				return State.ToString().Replace(SL03.State.НеобходимаЗаменаСветодиода.ToString(), "Светодиод нуждается в замене")
-					.Replace(SL03.State.СтеклоЗагрязнено.ToString(), "Стекло загрязнено")
-					.Replace(SL03.State.НеоходимаОчисткаСтекол.ToString(), "Необходимо очистить стекло");
+				return State.ToString().Replace(SL03.State.ChangeDiode.ToString(), "Светодиод нуждается в замене")
+					.Replace(SL03.State.WarningDirtyMirror.ToString(), "Стекло загрязнено")
+					.Replace(SL03.State.ClearMirror.ToString(), "Необходимо очистить стекло");
 		}
 		
 		public void ShowPropertiesDialog()

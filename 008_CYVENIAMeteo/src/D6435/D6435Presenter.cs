@@ -40,9 +40,9 @@ namespace CYVENIA.Meteo.D6435
         }
         public override void LoadFromElement(XmlElement xmlElement)
         {
-            // Falls back to the 6500 base when there is no element or the "base" attribute is
+            // Falls back to the L100 base when there is no element or the "base" attribute is
             // empty; an unknown name makes Enum.Parse throw.
-            SF01.Base @base = SF01.Base._6500;
+            SF01.Base @base = SF01.Base.L100;
             if (xmlElement != null)
             {
                 string attribute = xmlElement.GetAttribute("base");
@@ -92,14 +92,14 @@ namespace CYVENIA.Meteo.D6435
 
         static string Translation(SF01.State State)
         {
-            if (State == SF01.State.Ok) { return "Исправен"; }
-            // Works on the enum's string form, so a combined state such as "LampFault,
-            // CoverWasOpened" has each part translated.
+            if (State == SF01.State.Correct) { return "Исправен"; }
+            // Works on the enum's string form, so a combined state such as "Unsealed,
+            // FaultyLamp" has each part translated.
             return State.ToString()
-                .Replace(SF01.State.LampFault.ToString(), "Неисправна лампа")
-                .Replace(SF01.State.LampFault_PowerSupply.ToString(), "Неисправен блок питания лампы")
-                .Replace(SF01.State.CalibrationError.ToString(), "Необходима юстировка")
-                .Replace(SF01.State.CoverWasOpened.ToString(), "Вскрыта крышка")
+                .Replace(SF01.State.FaultyLamp.ToString(), "Неисправна лампа")
+                .Replace(SF01.State.FaultyPowerSupplyLamp.ToString(), "Неисправен блок питания лампы")
+                .Replace(SF01.State.NecessaryAdjustment.ToString(), "Необходима юстировка")
+                .Replace(SF01.State.Unsealed.ToString(), "Вскрыта крышка")
                 ;
         }
 

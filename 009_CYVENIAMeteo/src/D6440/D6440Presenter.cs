@@ -66,7 +66,7 @@ namespace CYVENIA.Meteo.D6440
 
         }
 
-        public XmlElement FillXmlElement(XmlElement xmlElement)
+        public override XmlElement FillXmlElement(XmlElement xmlElement)
         {
           XmlElement elmMinor = xmlElement.OwnerDocument.CreateElement("Minor");
             elmMinor.InnerText = instrument.Minor.ToString();
@@ -116,7 +116,7 @@ namespace CYVENIA.Meteo.D6440
           {
             switch (State)
             {
-              case SF03.State.Failure: { return "Ошибки в измерении "; }
+              case SF03.State.Incorrect: { return "Ошибки в измерении "; }
               default:
 			  {
                 return "Исправен";

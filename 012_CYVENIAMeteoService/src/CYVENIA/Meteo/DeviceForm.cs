@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
 using CYVENIA.Meteo.Service;
@@ -9,6 +10,24 @@ namespace CYVENIA.Meteo
     public class DeviceForm : Form, IHandler
     {
         private DevicePresenter presenter;
+        private readonly TableLayoutPanel values = new TableLayoutPanel();
+        private readonly StatusStrip statusStrip = new StatusStrip();
+        private readonly ToolStripStatusLabel statusLabel = new ToolStripStatusLabel();
+        private MenuStrip menu;
+
+        public DeviceForm()
+        {
+            values.Dock = DockStyle.Fill;
+            values.ColumnCount = 2;
+            values.AutoScroll = true;
+            values.Padding = new Padding(6);
+            statusLabel.Spring = true;
+            statusLabel.TextAlign = ContentAlignment.MiddleLeft;
+            statusStrip.Items.Add(statusLabel);
+            Controls.Add(values);
+            Controls.Add(statusStrip);
+            ClientSize = new Size(380, 240);
+        }
 
         protected DevicePresenter Presenter
         {
@@ -18,6 +37,50 @@ namespace CYVENIA.Meteo
                 presenter = value;
                 Text = presenter.Text;
             }
+        }
+
+        /// <summary>Строка состояния.</summary>
+        public string Status
+        {
+            set { Display(() => statusLabel.Text = value); }
+        }
+
+        /// <summary>Добавляет строку «подпись: значение».</summary>
+        protected T AddValue<T>(string caption, string name, T label) where T : Control
+        {
+            label.Name = name;
+            label.AutoSize = true;
+            label.Font = new Font(Font.FontFamily, 12F, FontStyle.Bold);
+            values.Controls.Add(new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left });
+            values.Controls.Add(label);
+            ClientSize = new Size(440, 80 + values.Controls.Count / 2 * 24);
+            return label;
+        }
+
+        /// <summary>Добавляет команду в меню окна.</summary>
+        protected void AddCommand(string text, Action action)
+        {
+            if (menu == null)
+            {
+                menu = new MenuStrip();
+                Controls.Add(menu);
+                MainMenuStrip = menu;
+            }
+            menu.Items.Add(new ToolStripMenuItem(text, null, (s, e) =>
+            {
+                try { action(); }
+                catch (Exception ex) { Status = ex.Message; }
+            }));
+        }
+
+        protected static string Format(DateTime? time)
+        {
+            return time.HasValue ? time.Value.ToString("HH:mm:ss") : "----";
+        }
+
+        protected static string Format(TimeSpan? duration)
+        {
+            return duration.HasValue ? string.Format("{0:00}:{1:mm\\:ss}", (int)duration.Value.TotalHours, duration.Value) : "----";
         }
 
         string IHandler.Name

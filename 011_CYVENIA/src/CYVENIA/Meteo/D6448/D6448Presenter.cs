@@ -171,26 +171,26 @@ namespace CYVENIA.Meteo.D6448
 						former = " A21. ";
 						//--------начало по 5 мин-----
 						FileWrite("TelnerenMeteo D6448.protocol.txt", buf_test);
-						// A slot whose last state is Coordinates (the timeout state) is written
+						// A slot whose last state is TimeOut is written
 						// unchanged.
-						if (this.five_minute_state != SF11.State.Coordinates)
+						if (this.five_minute_state != SF11.State.TimeOut)
 						{
 							double dSum = 0;
 							foreach(double d in summ_state.Values)
 								dSum += d;
 						
-							// When None makes up less than 60% of the packets, the slot's state
-							// becomes the OR of every state seen, with the Coordinates bit
-							// cleared. For example, 2 None packets out of 5 is 0.4, so the states
+							// When Correct makes up less than 60% of the packets, the slot's state
+							// becomes the OR of every state seen, with the TimeOut bit
+							// cleared. For example, 2 Correct packets out of 5 is 0.4, so the states
 							// are merged.
-							if ((summ_state.ContainsKey(SF11.State.None) ? (double)summ_state[SF11.State.None]:0) / dSum < 0.6)//если "всё  отлично" реже 60%
+							if ((summ_state.ContainsKey(SF11.State.Correct) ? (double)summ_state[SF11.State.Correct]:0) / dSum < 0.6)//если "всё  отлично" реже 60%
 							{
 								foreach(SF11.State state in summ_state.Keys)//дискриминируем показания соленоида
 									this.five_minute_state |= state;
-								// Setting the bit and then XOR-ing it clears Coordinates, whether
+								// Setting the bit and then XOR-ing it clears TimeOut, whether
 								// or not it was set before.
-								this.five_minute_state |= SF11.State.Coordinates;//выставляем бит дискриминации
-								this.five_minute_state = this.five_minute_state ^ SF11.State.Coordinates;//снимаем этот бит
+								this.five_minute_state |= SF11.State.TimeOut;//выставляем бит дискриминации
+								this.five_minute_state = this.five_minute_state ^ SF11.State.TimeOut;//снимаем этот бит
 							}
 						}
 
@@ -254,7 +254,7 @@ namespace CYVENIA.Meteo.D6448
 				former = " P1. ";
 				try
 				{
-					if (this.instrument.DeviceState != SF11.State.Coordinates)
+					if (this.instrument.DeviceState != SF11.State.TimeOut)
 						this.instrument.TimeOutState();
 
 					// Recorded at the timeout's own time, because the instrument holds no new
@@ -279,12 +279,12 @@ namespace CYVENIA.Meteo.D6448
 						}
 
 						former = " P3. ";
-						// A slot that ends during a timeout is written with the Coordinates state,
+						// A slot that ends during a timeout is written with the TimeOut state,
 						// whatever states it saw.
 						if (e.Kali > this.nFM)
 						{
 							//--------начало по 5 мин-----
-							five_minute_state = SF11.State.Coordinates; //-"TimeOutState"
+							five_minute_state = SF11.State.TimeOut; //-"TimeOutState"
 							this.xSF11.SetTempData(five_minute_sum, five_minute_temperature, five_minute_state);
 							this.recorder.RecordTemp(this.xSF11, this.nFM, GetTempPath(this.Name + DataElement.Country));
 							
