@@ -62,6 +62,8 @@ namespace CYVENIA.Tests
 			if (!socat.HasExited)
 				socat.Kill();
 			socat.WaitForExit();
+			File.Delete(Near);
+			File.Delete(Far);
 		}
 	}
 }

@@ -59,6 +59,13 @@ namespace CYVENIA.Tests
 		// Clicks a menu command whose dialog is modal; answer runs on that dialog once it shows.
 		protected static void Command<T>(Form form, string text, Action<T> answer) where T : Form
 		{
+			Answer(answer);
+			form.MainMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == text).PerformClick();
+		}
+
+		// Answers the next modal dialog of type T.
+		protected static void Answer<T>(Action<T> answer) where T : Form
+		{
 			var timer = new System.Windows.Forms.Timer { Interval = 100 };
 			timer.Tick += (s, e) =>
 			{
@@ -70,7 +77,6 @@ namespace CYVENIA.Tests
 				dialog.Close();
 			};
 			timer.Start();
-			form.MainMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == text).PerformClick();
 		}
 
 		protected static object Field(object target, string name)

@@ -49,6 +49,8 @@ namespace CYVENIA.Meteo
         protected T AddValue<T>(string caption, string name, T label) where T : Control
         {
             label.Name = name;
+            if (label.Text.Length == 0)
+                label.Text = "----";
             label.AutoSize = true;
             label.Font = new Font(Font.FontFamily, 12F, FontStyle.Bold);
             values.Controls.Add(new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left });
