@@ -188,7 +188,8 @@ namespace CYVENIA.Chart
                 start = line.IndexOf(":", line.IndexOf('{')) + 1;
             }
 
-            var length = line.IndexOf('}', start) - start;
+            // The value ends at the next comma, or at the closing brace for the last value.
+            var length = line.IndexOfAny(new[] { ',', '}' }, start) - start;
             // Invariant culture keeps a dot as the decimal separator whatever the machine's
             // locale.
             return double.Parse(line.Substring(start, length), CultureInfo.InvariantCulture);

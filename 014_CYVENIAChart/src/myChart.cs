@@ -18,6 +18,7 @@ namespace CYVENIA.Chart
             MouseLeave += myChart_MouseLeave;
             MouseMove += myChart_MouseMove;
             MouseDown += myChart_MouseDown;
+            GetToolTipText += Chart1OnGetToolTipText;
         }
 
         /// <summary>
