@@ -248,8 +248,10 @@ namespace CYVENIA.Report
         }
         private static object GetMinor2Value(string line)
         {
-            // Same rule as the first minor value but counted from the third colon after the brace.
-            var index = line.IndexOf(':', line.IndexOf(':', line.IndexOf(':', line.IndexOf('{')) + 1) + 1);
+            // Same rule as the first minor value but counted from the third colon after the brace;
+            // a line without a second colon has no third one either.
+            var index = line.IndexOf(':', line.IndexOf(':', line.IndexOf('{')) + 1);
+            index = index < 0 ? -1 : line.IndexOf(':', index + 1);
             if (index > 0)
             {
                 index++;
