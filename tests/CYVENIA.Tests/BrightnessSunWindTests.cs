@@ -53,13 +53,9 @@ namespace CYVENIA.Tests
 		[Fact]
 		public void D6440ShowsWindKeepsItsPeriodAndWarnsOfStorm()
 		{
-			var doc = new XmlDocument();
-			XmlElement parameters = doc.CreateElement("Parameters");
-			var minor = doc.CreateElement("Minor");
-			minor.InnerText = "5";
-			parameters.AppendChild(minor);
-			var criteria = new H24StormsCriteria(new TimeOfDayCriteria(TimeSpan.Zero, "10"), new TimeOfDayCriteria(TimeSpan.Zero, "10"));
-			parameters.AppendChild(criteria.FillXmlElement(doc.CreateElement("Criteria")));
+			XmlElement parameters = AllDay("10");
+			XmlDocument doc = parameters.OwnerDocument;
+			parameters.AppendChild(doc.CreateElement("Minor")).InnerText = "5";
 
 			var link = new Emulator(P("201230450"), 100000);
 			var form = new D6440Form("", link, parameters);

@@ -71,9 +71,7 @@ namespace CYVENIA.Tests
 					Assert.Equal(9600, Port(node).BaudRate);
 					Assert.True(IsOpen(Port(node)));
 					Assert.Equal("/dev/ttyUSB58: Осадкомер (D6446)", node.Text);
-					byte[] data = P("a0+235004000");
-					int crc = Custom.CRC08(data);
-					pair.Send(Custom.Concat(P(" "), data, new[] { (byte)(crc >> 4 | 0x40), (byte)(crc & 0x0F | 0x40) }, P("\r")));
+					pair.Send(Frame(P("a0+235004000")));
 					SerialPair.Deliver(Port(node));
 					Until(() => Value(window, "t1") == "23.5");
 

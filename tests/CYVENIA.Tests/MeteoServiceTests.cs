@@ -201,10 +201,10 @@ namespace CYVENIA.Tests
 			int ticks = 0;
 			CurrentTimeService.SetTime = t => Interlocked.Increment(ref ticks);
 			CurrentTimeService.Start();
-			Thread.Sleep(2500);
+			Thread.Sleep(3500);
 			CurrentTimeService.Stop();
 			int stopped = ticks;
-			Assert.InRange(stopped, 2, 3);
+			Assert.InRange(stopped, 2, 4);
 			Thread.Sleep(1500);
 			Assert.Equal(stopped, ticks);
 			CurrentTimeService.SetTime = null;

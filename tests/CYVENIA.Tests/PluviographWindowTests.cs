@@ -13,20 +13,9 @@ namespace CYVENIA.Tests
 {
 	public class PluviographWindowTests : WindowTest
 	{
-		private static XmlElement AllDay(string thresholds)
-		{
-			var doc = new XmlDocument();
-			var criteria = new H24StormsCriteria(new TimeOfDayCriteria(TimeSpan.Zero, thresholds), new TimeOfDayCriteria(TimeSpan.Zero, thresholds));
-			XmlElement parameters = doc.CreateElement("Parameters");
-			parameters.AppendChild(criteria.FillXmlElement(doc.CreateElement("Criteria")));
-			return parameters;
-		}
-
 		private static void Send(SerialPair pair, SerialPort port, string text)
 		{
-			byte[] data = P(text);
-			int crc = Custom.CRC08(data);
-			pair.Send(Custom.Concat(P(" "), data, new[] { (byte)(crc >> 4 | 0x40), (byte)(crc & 0x0F | 0x40) }, P("\r")));
+			pair.Send(Frame(P(text)));
 			SerialPair.Deliver(port);
 		}
 

@@ -16,14 +16,10 @@ namespace CYVENIA.Tests
 	{
 		private static readonly int StormColor = System.Drawing.Color.FromArgb(245, 10, 0).ToArgb();
 
-		private static XmlElement AllDay(string thresholds, string @base = null)
+		private static XmlElement AllDay(string thresholds, string @base)
 		{
-			var doc = new XmlDocument();
-			XmlElement parameters = doc.CreateElement("Parameters");
-			if (@base != null)
-				parameters.SetAttribute("base", @base);
-			var criteria = new H24StormsCriteria(new TimeOfDayCriteria(TimeSpan.Zero, thresholds), new TimeOfDayCriteria(TimeSpan.Zero, thresholds));
-			parameters.AppendChild(criteria.FillXmlElement(doc.CreateElement("Criteria")));
+			XmlElement parameters = AllDay(thresholds);
+			parameters.SetAttribute("base", @base);
 			return parameters;
 		}
 
@@ -31,7 +27,7 @@ namespace CYVENIA.Tests
 		public void D6266ShowsRecordsWarnsAndBlanksOnTimeout()
 		{
 			var link = new Emulator(P("d0x01234+12"), 100000);
-			var form = new D6266Form("", link, AllDay("1500; 2000"));
+			var form = new D6266Form("", link, WindowTest.AllDay("1500; 2000"));
 			double? storm = null;
 			((IHandler)form).Storm += (s, e) => storm = e.Criterion;
 			form.Show();
@@ -73,7 +69,7 @@ namespace CYVENIA.Tests
 				form.Show();
 				port.Open();
 				byte[] data = P("0220123400567");
-				pair.Send(Custom.Concat(P(" "), data, Nibbles(data), P("\r")));
+				pair.Send(Frame(data));
 				SerialPair.Deliver(port);
 				Until(() => Value(form, "instant") == "1234");
 				Assert.Equal("567", Value(form, "brightness"));
@@ -89,22 +85,16 @@ namespace CYVENIA.Tests
 				((NumericUpDown)Find(dialog, "value")).Value = 123;
 				((Button)Find(dialog, "write")).PerformClick();
 				byte[] command = instrument.AssemblePackage(TransmissometerAt21.SelectedMode.Setting, 123);
-				Assert.Equal(Custom.Concat(P(" "), command, Nibbles(command), P("\r")), pair.Receive(command.Length + 4));
+				Assert.Equal(Frame(command), pair.Receive(command.Length + 4));
 
 				byte[] reply = P("010OK000");
-				pair.Send(Custom.Concat(P(" "), reply, Nibbles(reply), P("\r")));
+				pair.Send(Frame(reply));
 				SerialPair.Deliver(port);
 				Assert.Equal("OK: 010OK000", Value(dialog, "answer"));
 				dialog.Close();
 				Assert.Null(instrument._AnswerKolibrate);
 				form.Close();
 			}
-		}
-
-		private static byte[] Nibbles(byte[] data)
-		{
-			int crc = Custom.CRC08(data);
-			return new[] { (byte)(crc >> 4 | 0x40), (byte)(crc & 0x0F | 0x40) };
 		}
 
 		[Fact]
@@ -149,12 +139,12 @@ namespace CYVENIA.Tests
 				Assert.Equal("Агрегат не в режиме настройки", Value(dialog, "message"));
 
 				byte[] data = P("1010100000000+2351000010000");
-				pair.Send(Custom.Concat(P(" "), data, Nibbles(data), P("\r")));
+				pair.Send(Frame(data));
 				SerialPair.Deliver(port);
 				Until(() => Value(form, "mvr") == "1000");
 				((Button)Find(dialog, "adjust")).PerformClick();
 				byte[] packet = P("11000010000");
-				Assert.Equal(Custom.Concat(P(" "), packet, Nibbles(packet), P("\r")), pair.Receive(packet.Length + 4));
+				Assert.Equal(Frame(packet), pair.Receive(packet.Length + 4));
 				Assert.Equal("Записано", Value(dialog, "message"));
 				dialog.Close();
 				form.Close();

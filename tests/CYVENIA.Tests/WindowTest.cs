@@ -5,7 +5,9 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using CYVENIA.Communication;
+using CYVENIA.Meteo.Service;
 
 namespace CYVENIA.Tests
 {
@@ -32,6 +34,23 @@ namespace CYVENIA.Tests
 		protected static byte[] P(string text)
 		{
 			return Encoding.ASCII.GetBytes(text);
+		}
+
+		// Parameters whose storm criteria hold the same thresholds day and night.
+		protected static XmlElement AllDay(string thresholds)
+		{
+			var doc = new XmlDocument();
+			var criteria = new H24StormsCriteria(new TimeOfDayCriteria(TimeSpan.Zero, thresholds), new TimeOfDayCriteria(TimeSpan.Zero, thresholds));
+			XmlElement parameters = doc.CreateElement("Parameters");
+			parameters.AppendChild(criteria.FillXmlElement(doc.CreateElement("Criteria")));
+			return parameters;
+		}
+
+		// A CRC8 frame as a device sends it at 1200 baud, without a channel digit.
+		protected static byte[] Frame(byte[] data)
+		{
+			int crc = Custom.CRC08(data);
+			return Custom.Concat(P(" "), data, new[] { (byte)(crc >> 4 | 0x40), (byte)(crc & 0x0F | 0x40) }, P("\r"));
 		}
 
 		protected static void Until(Func<bool> condition)
