@@ -30,24 +30,42 @@ namespace CYVENIA.Tests
 		}
 
 		[Fact]
-		public void D6257FollowsTheSunAndClosesTheIntervalOnClose()
+		public void D6257FollowsTheSunInTrueSolarTimeAndClosesTheIntervalOnClose()
 		{
-			var link = new Emulator(P("c01"), 100000);
-			var form = Open(l => new D6257Form("", l, null), link, "Исправен.");
-			Assert.Equal("есть", Value(form, "shining"));
-			Assert.Equal("----", Value(form, "end"));
-			Assert.Matches(@"^\d\d:\d\d:\d\d$", Value(form, "start"));
-			link.Close();
-			form.Close();
-			string[] lines = Lines();
-			Assert.Equal(2, lines.Length);
-			Assert.Contains("Sunshine: 1", lines[0]);
-			Assert.Contains("Sunshine: 0", lines[1]);
-
-			var second = new Emulator(P("c00"), 100000);
-			form = Open(l => new D6257Form("Юг", l, null), second, "Исправен.");
+			var link = new Emulator(P("c00"), 100000);
+			var form = Open(l => new D6257Form("Юг", l, null), link, "Исправен.");
 			Assert.Equal("нет", Value(form, "shining"));
 			Assert.Equal("----", Value(form, "start"));
+			form.Close();
+
+			using (var pair = new SerialPair())
+			using (var port = new SerialPort(pair.Near, 1200))
+			{
+				form = new D6257Form("", port, null);
+				form.Show();
+				port.Open();
+				pair.Send(Frame(P("c01")));
+				SerialPair.Deliver(port);
+				Until(() => Value(form, "shining") == "есть");
+				TimeSpan trueTime = DataElement.TrueTimeCalculation(false, DateTime.Now).TimeOfDay;
+				Assert.InRange((TimeSpan.Parse(Value(form, "start")) - trueTime).Duration().TotalSeconds, 0, 5);
+				Assert.Equal("----", Value(form, "end"));
+				pair.Send(Frame(P("c00")));
+				SerialPair.Deliver(port);
+				Until(() => Value(form, "shining") == "нет");
+				Assert.InRange((TimeSpan.Parse(Value(form, "end")) - TimeSpan.Parse(Value(form, "start"))).TotalSeconds, 0, 1);
+				Assert.Equal("00:00:00", Value(form, "duration"));
+				Assert.Equal("00:00:00", Value(form, "dayDuration"));
+				pair.Send(Frame(P("c01")));
+				SerialPair.Deliver(port);
+				Until(() => Value(form, "shining") == "есть");
+				form.Close();
+			}
+			string file = System.IO.Directory.GetFiles(System.IO.Path.Combine(Folder, "DATA"), "*.YML", System.IO.SearchOption.AllDirectories).Single(f => !f.Contains("Юг"));
+			string[] lines = System.IO.File.ReadAllLines(file);
+			Assert.Equal(4, lines.Length);
+			Assert.Contains("Sunshine: 1", lines[2]);
+			Assert.Contains("Sunshine: 0", lines[3]);
 		}
 
 		[Fact]
