@@ -17,9 +17,9 @@ namespace CYVENIA.Meteo
 
         public DeviceForm()
         {
-            values.Dock = DockStyle.Fill;
+            values.Dock = DockStyle.Top;
             values.ColumnCount = 2;
-            values.AutoScroll = true;
+            values.AutoSize = true;
             values.Padding = new Padding(6);
             statusLabel.Spring = true;
             statusLabel.TextAlign = ContentAlignment.MiddleLeft;
@@ -52,6 +52,7 @@ namespace CYVENIA.Meteo
             if (label.Text.Length == 0)
                 label.Text = "----";
             label.AutoSize = true;
+            label.Anchor = AnchorStyles.Left;
             label.Font = new Font(Font.FontFamily, 12F, FontStyle.Bold);
             values.Controls.Add(new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left });
             values.Controls.Add(label);
