@@ -29,7 +29,6 @@ namespace CYVENIA.Chart
                 new Label { Text = "По:", AutoSize = true, Padding = new Padding(0, 6, 0, 0) }, to, build, message });
             Controls.Add(chart);
             Controls.Add(bar);
-            Shown += (s, e) => { if (parser != null) Build(); };
             try
             {
                 parser = valueName == null ? new YmlParser(folder) : new YmlParser(folder, valueName);

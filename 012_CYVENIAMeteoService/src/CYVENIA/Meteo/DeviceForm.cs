@@ -31,7 +31,6 @@ namespace CYVENIA.Meteo
 
         protected DevicePresenter Presenter
         {
-            get { return presenter; }
             set
             {
                 presenter = value;
