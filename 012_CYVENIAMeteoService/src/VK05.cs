@@ -25,7 +25,7 @@ namespace CYVENIA.Meteo.Service
 
         public State DeviceState { get { return device_state; } }
 
-        /// <summary>Время (по часам) последнего пакета.</summary>
+        /// <summary>Истинное солнечное время последнего пакета.</summary>
         public DateTime? LastPacket { get { return last_packet; } }
 
         public Sunshining Shining
@@ -69,7 +69,7 @@ namespace CYVENIA.Meteo.Service
 
             device_state = (State)((packet[1] - '0') & (int)State.TempBoundless);
             Sunshining reading = new Sunshining(packet[2] == '1');
-            last_packet = reading.Time;
+            last_packet = reading.TrueTime;
             Readin(reading);
         }
 

@@ -36,6 +36,11 @@ namespace CYVENIA.Tests
 			var form = Open(l => new D6257Form("Юг", l, null), link, "Исправен.");
 			Assert.Equal("нет", Value(form, "shining"));
 			Assert.Equal("----", Value(form, "start"));
+			TimeOut(link);
+			Until(() => Value(form, "state") == TimeoutMessage);
+			string[] south = Lines();
+			Assert.Contains("State: 'NM'", south[1]);
+			Assert.Equal(south[0].Substring(0, 11), south[1].Substring(0, 11));
 			form.Close();
 
 			using (var pair = new SerialPair())

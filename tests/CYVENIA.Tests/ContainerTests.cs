@@ -79,6 +79,9 @@ namespace CYVENIA.Tests
 					node.ContextMenuStrip.Items[0].PerformClick();
 					Assert.Equal("Осадкомер (Север)", window.Text);
 					Assert.Equal("/dev/ttyUSB58: Осадкомер (Север): Онлайн", node.Text);
+					Answer<RenameDialogForm>(d => d.DialogResult = DialogResult.OK);
+					node.ContextMenuStrip.Items[0].PerformClick();
+					Assert.Equal("Осадкомер (Север)", window.Text);
 					window.Location = new System.Drawing.Point(40, 30);
 					DataElement.Country = "RU";
 					container.Close();
@@ -107,6 +110,18 @@ namespace CYVENIA.Tests
 					Assert.True(window.IsDisposed);
 					Assert.Empty(container.MdiChildren);
 					Assert.False(IsOpen(Port(node)));
+
+					// The same name again, while the old folder stays: the move fails and the name stays.
+					Answer<ChoiceDeviceAndSpeedForm>(d => Choose(d, "Осадкомер (D6446)", 9600));
+					node.ContextMenuStrip.Items[0].PerformClick();
+					window = (D6446Form)container.MdiChildren.Single();
+					pair.Send(Frame(P("a0+235004000")));
+					SerialPair.Deliver(Port(node));
+					Until(() => Value(window, "t1") == "23.5");
+					Answer<RenameDialogForm>(d => { d.Value = "Север"; d.DialogResult = DialogResult.OK; });
+					Assert.Throws<Exception>(() => node.ContextMenuStrip.Items[0].PerformClick());
+					Assert.Equal("D6446", ((IHandler)window).Name);
+					Assert.Equal("Осадкомер (D6446)", window.Text);
 					container.Close();
 				}
 			}

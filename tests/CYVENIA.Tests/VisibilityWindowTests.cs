@@ -81,7 +81,7 @@ namespace CYVENIA.Tests
 				var instrument = (TransmissometerAt21)Field(Field(form, "presenter"), "_instrument");
 				var dialog = new D6307CalibrationDialog(port, instrument);
 				dialog.Show();
-				((ComboBox)Find(dialog, "mode")).SelectedItem = TransmissometerAt21.SelectedMode.Setting;
+				((ComboBox)Find(dialog, "mode")).SelectedIndex = 2;
 				((NumericUpDown)Find(dialog, "value")).Value = 123;
 				((Button)Find(dialog, "write")).PerformClick();
 				byte[] command = instrument.AssemblePackage(TransmissometerAt21.SelectedMode.Setting, 123);
@@ -93,6 +93,15 @@ namespace CYVENIA.Tests
 				Assert.Equal("OK: 010OK000", Value(dialog, "answer"));
 				dialog.Close();
 				Assert.Null(instrument._AnswerKolibrate);
+
+				// Every message at once: the text wraps within the window, above the status line.
+				pair.Send(Frame(P("03?0725012345")));
+				SerialPair.Deliver(port);
+				Until(() => Value(form, "state").StartsWith("Подключен"));
+				Control message = Find(form, "state");
+				var shown = form.RectangleToClient(message.RectangleToScreen(message.ClientRectangle));
+				Assert.True(form.ClientRectangle.Contains(shown));
+				Assert.True(shown.Bottom <= form.Controls.OfType<StatusStrip>().Single().Top);
 				form.Close();
 			}
 		}

@@ -64,7 +64,7 @@ namespace CYVENIA.Meteo.D6266
 			}
 		}
 		
-		private static string Translation(SL03.State? State)
+		internal static string Translation(SL03.State? State)
 		{
 			
 			if (!State.HasValue) return "";

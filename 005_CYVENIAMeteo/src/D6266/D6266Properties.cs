@@ -9,7 +9,7 @@ namespace CYVENIA.Meteo.D6266
 	{
 		public D6266Properties(ILink link, SL03 instrument)
 			: base(string.Format(CultureInfo.InvariantCulture, "Связь: {0}\nРежим: {1}\nТемпература, °С: {2}\nСостояние: {3}",
-				link.Name, instrument.Mode, instrument.Temperature, instrument.DeviceState))
+				link.Name, instrument.Mode, instrument.Temperature, D6266Presenter.Translation(instrument.DeviceState)))
 		{
 		}
 	}

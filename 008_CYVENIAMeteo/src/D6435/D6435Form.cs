@@ -17,7 +17,7 @@ namespace CYVENIA.Meteo.D6435
             rounded = AddValue("МДВ округлённая, м:", "rounded", new AntiAliasingLabel());
             nearBase = AddValue("Ближняя база, м:", "nearBase", new AntiAliasingLabel());
             longBase = AddValue("Дальняя база, м:", "longBase", new AntiAliasingLabel());
-            state = AddValue("Состояние:", "state", new Label { MaximumSize = new System.Drawing.Size(220, 0) });
+            state = AddValue("Состояние:", "state", new Label());
             Presenter = presenter = new D6435Presenter(name, this, link, parameters);
             AddCommand("Калибровка", presenter.ShowPropertiesDialog);
         }

@@ -3,13 +3,19 @@ using System.Drawing;
 namespace CYVENIA.Meteo.Container.Properties
 {
     /// <summary>
-    /// Ресурсы контейнера. Remove - пустая картинка-заглушка кнопки «скрыть панель».
+    /// Ресурсы контейнера. Remove - картинка-заглушка (светло-серый квадрат) кнопки «скрыть панель».
     /// </summary>
     internal static class Resources
     {
         internal static Bitmap Remove
         {
-            get { return new Bitmap(12, 12); }
+            get
+            {
+                Bitmap bitmap = new Bitmap(12, 12);
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                    graphics.Clear(Color.LightGray);
+                return bitmap;
+            }
         }
     }
 }

@@ -14,6 +14,7 @@ namespace CYVENIA.Meteo
         private readonly StatusStrip statusStrip = new StatusStrip();
         private readonly ToolStripStatusLabel statusLabel = new ToolStripStatusLabel();
         private MenuStrip menu;
+        private const int ClientWidth = 520;
 
         public DeviceForm()
         {
@@ -24,9 +25,23 @@ namespace CYVENIA.Meteo
             statusLabel.Spring = true;
             statusLabel.TextAlign = ContentAlignment.MiddleLeft;
             statusStrip.Items.Add(statusLabel);
+            statusStrip.AutoSize = false;
+            statusStrip.Height = 22;
             Controls.Add(values);
             Controls.Add(statusStrip);
-            ClientSize = new Size(380, 240);
+            ClientSize = new Size(ClientWidth, 240);
+        }
+
+        // Окно растёт, когда перенесённый текст состояния не помещается над строкой состояния.
+        protected override void OnLayout(LayoutEventArgs e)
+        {
+            base.OnLayout(e);
+            int height = values.Bottom + statusStrip.Height;
+            if (height > ClientSize.Height)
+            {
+                ClientSize = new Size(ClientSize.Width, height);
+                base.OnLayout(e);
+            }
         }
 
         protected DevicePresenter Presenter
@@ -52,10 +67,13 @@ namespace CYVENIA.Meteo
                 label.Text = "----";
             label.AutoSize = true;
             label.Anchor = AnchorStyles.Left;
-            label.Font = new Font(Font.FontFamily, 12F, FontStyle.Bold);
+            if (label.GetType() == typeof(Label))
+                label.MaximumSize = new Size(ClientWidth - 200, 0);
+            else
+                label.Font = new Font(Font.FontFamily, 12F, FontStyle.Bold);
             values.Controls.Add(new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left });
             values.Controls.Add(label);
-            ClientSize = new Size(440, 80 + values.Controls.Count / 2 * 24);
+            ClientSize = new Size(ClientWidth, 80 + values.Controls.Count / 2 * 24);
             return label;
         }
 

@@ -35,9 +35,12 @@ namespace CYVENIA.Meteo
             get { return name; }
             set
             {
+                string newText = descriptor.ToString(value);
+                string path = GetPath(newText);
+                if (path != recorder.Path)
+                    recorder.Rename(path);
                 name = value;
-                text = descriptor.ToString(name);
-                recorder.Rename(GetPath(text));
+                text = newText;
             }
         }
 
