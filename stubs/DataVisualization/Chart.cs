@@ -12,9 +12,9 @@ using System.Linq;
 namespace System.Windows.Forms.DataVisualization.Charting
 {
     public enum SeriesChartType { Line }
-    public enum ChartValueType { Auto, Double, DateTime }
+    public enum ChartValueType { DateTime }
     public enum DateTimeIntervalType { Auto }
-    public enum LabelMarkStyle { None, LineSideMark }
+    public enum LabelMarkStyle { LineSideMark }
     public enum ChartElementType { Nothing, PlottingArea, Gridlines, DataPoint }
 
     public class Chart : Control
@@ -25,7 +25,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public Chart()
         {
             ChartAreas = new ChartAreaCollection(this);
-            Series = new SeriesCollection();
+            Series = new SeriesCollection { Chart = this };
             DoubleBuffered = true;
             BackColor = Color.White;
         }
@@ -116,8 +116,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
     public class ChartArea
     {
-        public ChartArea() : this("") { }
-
         public ChartArea(string name)
         {
             Name = name;
@@ -275,8 +273,31 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public DataPointCollection Points { get; private set; }
     }
 
-    public class SeriesCollection : Collection<Series>
+    /// <summary>A collection that repaints its chart whenever it changes, as the real control does.</summary>
+    public class RepaintingCollection<T> : Collection<T>
     {
+        internal Chart Chart;
+
+        protected override void InsertItem(int index, T item) { base.InsertItem(index, item); Changed(item); }
+        protected override void SetItem(int index, T item) { base.SetItem(index, item); Changed(item); }
+        protected override void RemoveItem(int index) { base.RemoveItem(index); Changed(default(T)); }
+        protected override void ClearItems() { base.ClearItems(); Changed(default(T)); }
+
+        protected virtual void Changed(T item)
+        {
+            if (Chart != null)
+                Chart.Invalidate();
+        }
+    }
+
+    public class SeriesCollection : RepaintingCollection<Series>
+    {
+        protected override void Changed(Series item)
+        {
+            if (item != null)
+                item.Points.Chart = Chart;
+            base.Changed(item);
+        }
     }
 
     public class DataPoint
@@ -287,7 +308,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public bool IsEmpty { get; set; }
     }
 
-    public class DataPointCollection : Collection<DataPoint>
+    public class DataPointCollection : RepaintingCollection<DataPoint>
     {
         public void AddXY(object xValue, object yValue)
         {

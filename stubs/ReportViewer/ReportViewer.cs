@@ -29,6 +29,8 @@ namespace Microsoft.Reporting.WinForms
         public void RefreshReport()
         {
             grid.DataSource = LocalReport.DataSources.Count > 0 ? LocalReport.DataSources[0].Value : null;
+            // Mono's grid does not apply AllCells to bound data, so the columns are sized here.
+            grid.AutoResizeColumns();
         }
     }
 
