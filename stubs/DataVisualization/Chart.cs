@@ -279,8 +279,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
         internal Chart Chart;
 
         protected override void InsertItem(int index, T item) { base.InsertItem(index, item); Changed(item); }
-        protected override void SetItem(int index, T item) { base.SetItem(index, item); Changed(item); }
-        protected override void RemoveItem(int index) { base.RemoveItem(index); Changed(default(T)); }
         protected override void ClearItems() { base.ClearItems(); Changed(default(T)); }
 
         protected virtual void Changed(T item)
