@@ -41,6 +41,7 @@ namespace CYVENIA.Communication
 		public override void Close()
 		{
 			timer.Change(Timeout.Infinite, this.period);
+			StopTimer();
 		}
 
 		public override void Write(byte[] data)

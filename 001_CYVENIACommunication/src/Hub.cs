@@ -43,6 +43,9 @@ namespace CYVENIA.Communication
 				if (disposing)
 				{
 					DisposeManagedResources();
+					DisposeTimer();
+					foreach (Channel channel in channels)
+						channel.DisposeTimer();
 				}
 			}
 			disposed = true;

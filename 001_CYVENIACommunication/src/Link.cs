@@ -30,6 +30,11 @@ namespace CYVENIA.Communication
 			timer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 		}
 
+		internal void DisposeTimer()
+		{
+			timer.Dispose();
+		}
+
 		public void SetTimeoutInterval(int _value)
 		{
 			interval = _value;

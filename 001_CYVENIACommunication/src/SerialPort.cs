@@ -153,7 +153,8 @@ namespace CYVENIA.Communication {
                             var packet = Read_0x0D_0x20_PacketT( bfr_arr );
 
                             // A positive channel came from the 16-bit format inside the frame. The
-                            // 8-bit format has no channel, so the next byte may hold it.
+                            // 8-bit format has no channel, so the next byte may hold it; -1 is the
+                            // error packet of a frame that matched neither format.
                             if( packet.Channel > 0 ) {
                                 return packet;
                             }
@@ -165,8 +166,9 @@ namespace CYVENIA.Communication {
                                 try {
                                     var bb = serialPort.ReadByte();
                                     // Only '1' to '8' count as a channel, since the bounds are
-                                    // strict. The byte & 0x0F gives 1 to 8.
-                                    if( (bb <  '9') && ('0' < bb ) ) {
+                                    // strict. The byte & 0x0F gives 1 to 8. A frame that matched
+                                    // neither format keeps channel -1.
+                                    if( (bb <  '9') && ('0' < bb ) && packet.Channel == 0 ) {
                                         packet = new Packet(packet.Data, bb & 0x0F);
                                     }
                                     else {
@@ -256,7 +258,7 @@ namespace CYVENIA.Communication {
                                 do  {
                                     if( serialPort.BytesToRead > 0 ) {
                                         var bb = serialPort.ReadByte();
-                                        if( bb <  '9' && '0' < bb  ) {
+                                        if( bb <  '9' && '0' < bb && packet.Channel == 0 ) {
                                             packet = new Packet(packet.Data, bb & 0x0F);
                                         }
                                         else {

@@ -30,6 +30,8 @@ namespace CYVENIA.Communication
 
         protected override void DisposeManagedResources()
 		{
+			if (clientSocket == null)
+				return;
 			if (clientSocket.Connected)
 				clientSocket.Shutdown(SocketShutdown.Both);
 			clientSocket.Close();
@@ -69,11 +71,20 @@ namespace CYVENIA.Communication
 		{
 			try
 			{
-				int bytes = clientSocket.EndReceive(result);
+				int bytes = clientSocket.EndReceive(rs);
 				if (bytes > 0)
 				{
-					Packet packet = ReadPacket();
-					this.OnPacketReceived(packet);
+					// A frame that is cut short or damaged is reported, and the next one is read.
+					try
+					{
+						Receive(bytes, 5 - bytes);
+						Packet packet = ReadPacket();
+						this.OnPacketReceived(packet);
+					}
+					catch (InvalidOperationException ex) when (!(ex is ObjectDisposedException))
+					{
+						this.OnPacketReceived(ex);
+					}
 					if (clientSocket.Connected)
 						result = clientSocket.BeginReceive(buffer, 0, 5, SocketFlags.None, new AsyncCallback(ReceiveCallback), null);
 				}
@@ -93,13 +104,31 @@ namespace CYVENIA.Communication
 			// verify start of packet 0xAA 0x55
 			if ((buffer[0] == 0xAA) && (buffer[1] == 0x55))
 			{
-				SocketError error;
 				int offset = buffer[2] + (buffer[3] << 8);
-				clientSocket.Receive(buffer, 5, offset + 2 + 2 - 5, SocketFlags.None, out error);
+				// The length counts its own two bytes and the channel, and the frame must fit the buffer.
+				if ((offset < 3) || (offset + 2 + 2 > buffer.Length))
+					throw new InvalidOperationException("Wrong packet length");
+				Receive(5, offset + 2 + 2 - 5);
 				return ReadPacket(2);
 			}
 			else
 				throw new InvalidOperationException("The start of packet character was not received");
+		}
+
+		// Reads exactly count bytes into the buffer at offset; a socket error or a closed peer throws.
+		private void Receive(int offset, int count)
+		{
+			SocketError error;
+			while (count > 0)
+			{
+				int bytes = clientSocket.Receive(buffer, offset, count, SocketFlags.None, out error);
+				if (error != SocketError.Success)
+					throw new SocketException((int)error);
+				if (bytes == 0)
+					throw new SocketException((int)SocketError.ConnectionReset);
+				offset += bytes;
+				count -= bytes;
+			}
 		}
 
 		private Packet ReadPacket(int index)

@@ -38,6 +38,7 @@ namespace CYVENIA.Meteo.Service
             average = anemometer.average;
             ccwdiv = anemometer.ccwdiv;
             acwdiv = anemometer.acwdiv;
+            minor = anemometer.minor;
         }
 
         /// <summary>Получает демпфированное значение скорости ветра.</summary>
@@ -85,7 +86,8 @@ namespace CYVENIA.Meteo.Service
 
             ccwdiv = null;
             acwdiv = null;
-            double averdir = average.Direction;
+            // With no reading in the window there is no average, and no deviation either.
+            double averdir = average != null ? average.Direction : 0;
             double maxdif = 0;
             double mindif = 0;
             // ccwdiv gets the reading with the most negative Difference from the average

@@ -23,6 +23,7 @@ namespace CYVENIA.Meteo.Service
         internal Brightness(double brightness, DateTime time)
         {
             this.brightness = brightness;
+            Time = time;
         }
 
         /// <summary>Возвращает строковую инвормацию.</summary>

@@ -37,7 +37,7 @@ namespace CYVENIA.Meteo.Service
                 FifthState = packet[9];
                 SixthState = packet[10];
                 // The digit counts passed here match the DO22Decimals values.
-                PrecipitationIntensity = Custom.GetDouble(packet, 10, 7, 3);
+                PrecipitationIntensity = Custom.GetDouble(packet, 11, 6, 3);
                 Precipitation = Custom.GetDouble(packet, 17, 5, 2);
                 SensorTemperature = Custom.GetDouble(packet, 22, 4, 1);
                 BoardTemperature = Custom.GetDouble(packet, 26, 4, 1);

@@ -21,12 +21,13 @@ namespace CYVENIA.Meteo.Service
 		}
 
 		/// <summary>
-		/// Copy constructor. It copies period and the queue contents, but not countPeriod or the
+		/// Copy constructor. It copies period, countPeriod and the queue contents, but not the
 		/// current measuring, so Measuring is null until the next Readin.
 		/// </summary>
 		public Instrument(Instrument<T> instrument)
 		{
 			this.period = instrument.period;
+			this.countPeriod = instrument.countPeriod;
 			this.h = new Queue<T>(instrument.h);
 		}
 
@@ -83,8 +84,8 @@ namespace CYVENIA.Meteo.Service
 		}
 
 		/// <summary>
-		/// When both countPeriod and period are positive, the same reading is queued twice, once by
-		/// each branch.
+		/// When both countPeriod and period are positive, the reading is queued once and the queue
+		/// is trimmed by both.
 		/// </summary>
 		protected void Peek(T measuring)
 		{
@@ -99,7 +100,8 @@ namespace CYVENIA.Meteo.Service
 			}
 			if (period > 0)
 			{
-				h.Enqueue(measuring);
+				if (countPeriod <= 0)
+					h.Enqueue(measuring);
 				// The queue is never empty here, because the current reading was just enqueued and
 				// its own age is 0. Example: with period 60, a reading 61 minutes older than the
 				// newest one is dropped.

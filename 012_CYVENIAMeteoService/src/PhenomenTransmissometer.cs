@@ -46,6 +46,7 @@ namespace CYVENIA.Meteo.Service
             : base(transmissometer)
         {
             smoothed = transmissometer.smoothed != null ? new Visibility(transmissometer.smoothed.MVR) : null;
+            phenomen = transmissometer.phenomen;
         }
 
         /// <summary>Считывает новое измерение.</summary>

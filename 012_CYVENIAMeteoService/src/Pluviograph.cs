@@ -31,6 +31,13 @@ namespace CYVENIA.Meteo.Service
 		public Pluviograph(Pluviograph pluviometer) : base(pluviometer)
 		{
 			/* We make a copy of base class & copy all data. */
+			this.measuring = pluviometer.measuring;
+			this.start_rain = pluviometer.start_rain;
+			this.end_rain = pluviometer.end_rain;
+			this.intensity = pluviometer.intensity;
+			this.rainfall = pluviometer.rainfall;
+			this.last_positive_intensity = pluviometer.last_positive_intensity;
+			this.queue = new Queue<Precipitation>(pluviometer.queue);
 		}
 
 		public DateTime? StartRain

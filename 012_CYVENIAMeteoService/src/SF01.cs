@@ -64,8 +64,8 @@ namespace CYVENIA.Meteo.Service
 
         /// <summary>
         /// Status packet: byte 0 is 0x31, byte 1 the status code, byte 2 bit 0 selects the base,
-        /// long range in bytes 3..7 and near range in 8..12 as five ASCII digits. Packets longer
-        /// than 22 bytes add temperature and both coefficients.
+        /// long range in bytes 3..7 and near range in 8..12 as five ASCII digits. Packets of 27
+        /// bytes or more add temperature and both coefficients.
         /// </summary>
         public void Readin(Byte[] packet)
         {
@@ -88,7 +88,7 @@ namespace CYVENIA.Meteo.Service
                 long_base_coefficient = null;
                 near_base_coefficient = null;
                 temperature = null;
-                if (packet.Length > 22)
+                if (packet.Length > 26)
                 {
                     temperature = Custom.GetDouble(packet, 13, 4, 1);
                     long_base_coefficient = Custom.GetDouble(packet, 17, 5, 4);

@@ -135,15 +135,15 @@ namespace CYVENIA.Meteo.Service
 				sf08_packet[0] == 's')
 			{
 				temperature = new Temperature(Custom.GetDouble(sf08_packet, sf08_packet.Length - 3, 3));
-				// For subchannel n, the 6-byte value begins at 3 + 6n. Only a length of 12 is
-				// checked here, so larger subchannels need longer packets.
+				// For subchannel n, the 6-byte value begins at 3 + 6n, so the packet must reach
+				// i_temperature.
 				if (subchannel > 0)
 				{
-					// These three indices are computed but not used.
+					// Of these three indices only i_temperature is used, for the length check.
 					int i_first_channel = 3 + 6 * subchannel;
 					int i_temperature = 3 + 6 * subchannel + 6;
 					int i_second_channel = i_temperature + 3;
-					if (sf08_packet.Length < 12)
+					if (sf08_packet.Length < i_temperature)
 					{
 						throw new ArgumentOtherDeviceException();
 					}

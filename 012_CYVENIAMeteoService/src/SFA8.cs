@@ -188,6 +188,7 @@ namespace CYVENIA.Meteo.Service
 					state = st;
 					e_energy = Custom.GetDouble(sfa8_packet, 3, 6, 1);
 					double t_temperature = Custom.GetDouble(sfa8_packet, 3 + 6, 4, 1);
+					temperature = new Temperature(t_temperature);
 					Readin(e_energy);
 					// Set after Readin, so handlers of PacketReadin still see the previous mV.
 					mV = e_energy * coefficient;

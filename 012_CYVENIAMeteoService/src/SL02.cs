@@ -90,9 +90,9 @@ namespace CYVENIA.Meteo.Service
                 str = "Исправен.";
             else
             {
-                if((s & State.SerData) != 0) str = " Сервисные данные";
-                if((s & State.NegValue) != 0) str = " Необходима корректировка уровня нуля.";
-                if((s & State.TimeOut) != 0) str = " Тайм-Аут";
+                if((s & State.SerData) != 0) str += " Сервисные данные";
+                if((s & State.NegValue) != 0) str += " Необходима корректировка уровня нуля.";
+                if((s & State.TimeOut) != 0) str += " Тайм-Аут";
             }
             return str.Trim();
         }

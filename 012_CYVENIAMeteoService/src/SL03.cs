@@ -37,7 +37,7 @@ namespace CYVENIA.Meteo.Service
             {
                 // Short packet: status, visibility in bytes 3..7 and temperature in bytes 8..10.
                 case 0x64:
-                    if (packet.Length < 10) throw new ArgumentOutOfRangeException();
+                    if (packet.Length < 11) throw new ArgumentOutOfRangeException();
                     state = GetStatus(newpacket[1]);
                     var visibility = GetInteger(packet, 3, 5);
                     temperature = Custom.GetDouble(packet, 8, 3, 1);

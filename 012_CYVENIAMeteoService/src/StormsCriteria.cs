@@ -21,6 +21,8 @@ namespace CYVENIA.Meteo.Service
 		public StormsCriteria(double[] thresholds)
 		{
 			this.thresholds = (double[])thresholds.Clone();
+			// sort
+			Array.Sort(this.thresholds);
 		}
 
 		/// <summary>

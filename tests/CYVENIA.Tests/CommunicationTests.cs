@@ -29,7 +29,9 @@ namespace CYVENIA.Tests
 			using (var client = new TCPClient(IPAddress.Loopback, port))
 			{
 				var onChannel = new BlockingCollection<ReceiveEventArgs>();
+				var onPort = new BlockingCollection<ReceiveEventArgs>();
 				client.Channels[4].PacketReceived += (s, e) => onChannel.Add(e);
+				client.PacketReceived += (s, e) => onPort.Add(e);
 				client.Open();
 				using (Socket peer = listener.AcceptSocket())
 				{
@@ -37,10 +39,27 @@ namespace CYVENIA.Tests
 					int size = 2 + 1 + payload.Length;
 					byte[] body = Custom.Concat(new byte[] { (byte)size, 0, 4 }, payload);
 					int crc = Custom.CRC16(body);
-					peer.Send(Custom.Concat(new byte[] { 0xAA, 0x55 }, body, new byte[] { (byte)(crc >> 8), (byte)crc }));
+					byte[] frame = Custom.Concat(new byte[] { 0xAA, 0x55 }, body, new byte[] { (byte)(crc >> 8), (byte)crc });
+					peer.Send(frame);
 					Packet packet = Wait(onChannel).Packet;
 					Assert.Equal(4, packet.Channel);
 					Assert.Equal("2012345", Encoding.ASCII.GetString(packet.Data));
+
+					// A frame in pieces, a damaged one and one longer than the buffer: the errors are reported and reading goes on.
+					foreach (int[] piece in new[] { new[] { 0, 3 }, new[] { 3, 4 }, new[] { 7, frame.Length - 7 } })
+					{
+						peer.Send(frame, piece[0], piece[1], SocketFlags.None);
+						Thread.Sleep(100);
+					}
+					Assert.Equal("2012345", Encoding.ASCII.GetString(Wait(onChannel).Packet.Data));
+					frame[5] ^= 1;
+					peer.Send(frame);
+					Assert.Equal("CRC Error", Assert.Throws<InvalidOperationException>(() => Wait(onPort).Packet).Message);
+					peer.Send(new byte[] { 0xAA, 0x55, 0xFF, 0xFF, 4 });
+					Assert.Throws<InvalidOperationException>(() => Wait(onPort).Packet);
+					frame[5] ^= 1;
+					peer.Send(frame);
+					Assert.Equal(4, Wait(onChannel).Packet.Channel);
 				}
 			}
 			listener.Stop();
@@ -70,13 +89,14 @@ namespace CYVENIA.Tests
 			{
 				var events = new BlockingCollection<ReceiveEventArgs>();
 				emulator.PacketReceived += (s, e) => events.Add(e);
+				emulator.SetTimeoutInterval(150);
 				emulator.Open();
 				Assert.Equal(new byte[] { 0x31, 0x32 }, Wait(events).Packet.Data);
 				Wait(events);
 				emulator.Close();
 				Thread.Sleep(100);
 				while (events.TryTake(out _)) { }
-				Thread.Sleep(200);
+				Thread.Sleep(300);
 				Assert.Empty(events);
 			}
 		}

@@ -42,6 +42,7 @@ namespace CYVENIA.Tests
 			sfl03.Readin(P("1810030060xxx"));
 			Assert.Equal(300, sfl03.Measuring.MVR);
 			Assert.Equal((ushort)60, sfl03.Phenomen);
+			Assert.Equal((ushort)60, new SFL03(sfl03).Phenomen);
 			Assert.Equal("Очистить стекло", sfl03.GetStatusRu());
 
 			var at21 = new TransmissometerAt21();
@@ -96,7 +97,7 @@ namespace CYVENIA.Tests
 			Assert.Equal(P("9200////////////"), sd01.GetWaitingModePacket());
 
 			var do22 = new DO22();
-			Assert.Equal(PacketType.BASE, do22.Handle(P("xxxxx00000000123412345+123+250")));
+			Assert.Equal(PacketType.BASE, do22.Handle(P("xxxxx00000100123412345+123+250")));
 			Assert.Equal(1.234, do22.PrecipitationIntensity);
 			Assert.Equal(123.45, do22.Precipitation);
 			Assert.Equal(PacketType.SERVICE, do22.Handle(P("x00 0012345 0012346 0000100 0001000 000200 +123x")));
@@ -119,6 +120,7 @@ namespace CYVENIA.Tests
 			var sfa8 = new SFA8();
 			sfa8.Readin(P("<00+01234+150"));
 			Assert.Equal(123.4 * 0.001, sfa8.Measuring.Radiation, 6);
+			Assert.Equal(15.0, sfa8.Temperature.Celsius);
 			sfa8.Readin(P("<000012345xxx"));
 			Assert.True(sfa8.Zapros);
 			Assert.Equal(123.45, sfa8.Coefficient);

@@ -36,6 +36,10 @@ namespace CYVENIA.Tests
 			anemometer.Readin(W(20, 3, 0));
 			Assert.Equal(3, anemometer.Maximum.Speed);
 			Assert.Equal(12, anemometer.Gust.Speed);
+			anemometer.Minor = 0;
+			anemometer.Readin(W(30, 2, 1));
+			Assert.Null(anemometer.Average);
+			Assert.Null(anemometer.CCWDeviation);
 		}
 
 		[Fact]
@@ -48,6 +52,10 @@ namespace CYVENIA.Tests
 			Assert.Equal(t0.AddMinutes(1), pluviograph.StartRain);
 			Assert.Equal(0.5, pluviograph.Rainfall.Millimetres, 6);
 			Assert.Equal(0.5, pluviograph.Intensity.Millimetres, 6);
+			var copy = new Pluviograph(pluviograph);
+			copy.Readin(new Precipitation(1.7) { Time = t0.AddMinutes(2) });
+			Assert.Equal(t0.AddMinutes(1), copy.StartRain);
+			Assert.Equal(0.7, copy.Rainfall.Millimetres, 6);
 			for (int k = 2; k <= 32; k++)
 				pluviograph.Readin(new Precipitation(1.5) { Time = t0.AddMinutes(k) });
 			Assert.Null(pluviograph.EndRain);
@@ -97,6 +105,7 @@ namespace CYVENIA.Tests
 			Assert.Null(criteria.Apply(3, true));
 			Assert.Equal(7, criteria.Apply(5, false));
 			Assert.Null(criteria.Apply(13, false));
+			Assert.Equal(12, new StormsCriteria(new double[] { 4.5, 12, 7 }).Apply(13, true));
 
 			TimeSpan now = DateTime.Now.TimeOfDay;
 			TimeSpan before = TimeSpan.FromTicks((now.Ticks + 23 * TimeSpan.TicksPerHour) % TimeSpan.TicksPerDay);

@@ -69,8 +69,9 @@ namespace CYVENIA.Tests
 				SerialPair.Deliver(port);
 				Assert.Equal("c01", Ascii(Assert.Single(onChannel7).Data));
 
-				pair.Send(Encoding.ASCII.GetBytes(" 4012345AA\r"));
+				pair.Send(Encoding.ASCII.GetBytes(" 4012345AA\r2"));
 				SerialPair.Deliver(port);
+				Assert.Single(onChannel2);
 				Assert.Equal(2, onPort.Count);
 				Assert.Equal(-1, onPort[1].Channel);
 				Assert.Equal(new byte[3], onPort[1].Data);
