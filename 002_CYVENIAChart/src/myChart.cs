@@ -193,6 +193,7 @@ namespace CYVENIA.Chart
             series0.XValueType = Series[0].XValueType;
             Series.Clear();
             Series.Add(series0);
+            ChartAreas[0].AxisX.CustomLabels.Clear();
             InSize();
         }
 

@@ -12,17 +12,18 @@ namespace CYVENIA.Meteo.D6257
     class AntiAliasingLabel : Label
     {
         /// <summary>
-        /// Alpha 0 marks "not yet captured"; the first paint replaces it with the designer
-        /// ForeColor so later resets restore that colour.
+        /// Alpha 0 marks "not yet captured"; the first paint, or the first change of colour
+        /// before it, replaces it with the designer ForeColor so later resets restore that colour.
         /// </summary>
-        Color DefaultColor = Color.FromArgb(0, 0, 0, 0);
+        Color defaultColor = Color.FromArgb(0, 0, 0, 0);
+        Color DefaultColor { get { return defaultColor.A == 0 ? (defaultColor = ForeColor) : defaultColor; } }
         Color StormColor = Color.FromArgb(245, 10, 0);
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            if (DefaultColor.A == 0)
+            if (defaultColor.A == 0)
             {
-                DefaultColor = ForeColor;
+                defaultColor = ForeColor;
             }
             // Must be set before base.OnPaint draws the text, or the hint has no effect on this
             // paint.
@@ -73,7 +74,8 @@ namespace CYVENIA.Meteo.D6257
         {
             set
             {
-                ForeColor = value ? StormColor : DefaultColor;
+                Color color = DefaultColor;
+                ForeColor = value ? StormColor : color;
             }
         }
         protected override void Dispose(bool disposing)

@@ -42,7 +42,6 @@ namespace CYVENIA.Chart
 
         protected void Build()
         {
-            chart.ChartAreas[0].AxisX.CustomLabels.Clear();
             message.Text = Draw(from.Value.Date, to.Value.Date) ? "" : "Нет данных";
         }
 

@@ -230,6 +230,7 @@ namespace CYVENIA.Chart
             Series[0].Points.Clear();
             Series[1].Points.Clear();
             Series[2].Points.Clear();
+            ChartAreas[0].AxisX.CustomLabels.Clear();
 
             InSize();
         }

@@ -273,7 +273,9 @@ namespace CYVENIA.Meteo.Container
                 if (this.iHandler != null)
                 {
                     // The handler is closed and dropped before the hub closes; FillXmlElement
-                    // treats a null iHandler as "no device".
+                    // treats a null iHandler as "no device", and a tree-node handler leaves the tree.
+                    if (this.iHandler is TreeNode)
+                        this.Nodes.Remove((TreeNode)this.iHandler);
                     this.iHandler.Close();
                     this.iHandler = null;
                 }

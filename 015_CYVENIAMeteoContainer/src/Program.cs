@@ -21,7 +21,7 @@ namespace CYVENIA.Meteo.Container
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
                 Application.Run(new Container());
-                System.Environment.Exit(-1);  
+                System.Environment.Exit(0);  
             }
             catch (Exception ex)
             {

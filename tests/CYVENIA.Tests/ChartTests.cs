@@ -55,6 +55,7 @@ namespace CYVENIA.Tests
 			form.Show();
 			var plot = (Chart)Find(form, "chart");
 			Build(form, Today.AddDays(-1), Today);
+			Build(form, Today.AddDays(-1), Today);
 			Assert.Equal("", Value(form, "message"));
 			Assert.Equal(8, plot.Series[0].Points.Count);
 			Assert.Equal(new[] { 0, 1, 2, 30, 0, 1, 2, 30 }, plot.Series[0].Points.Select(p => (int)p.YValues[0]));
@@ -117,6 +118,7 @@ namespace CYVENIA.Tests
 			Assert.Equal(new[] { 30.25, 30.25, 30.25 }, plot.Series.Select(s => s.Points.Last().YValues[0]));
 			((CheckBox)Find(radiation, "D")).Checked = false;
 			Assert.Empty(plot.Series[1].Points);
+			Assert.Single(plot.ChartAreas[0].AxisX.CustomLabels);
 			Assert.Equal(6, plot.Series[2].Points.Count);
 		}
 

@@ -166,7 +166,7 @@ namespace CYVENIA.Meteo.D6440
                     if (!sLock)
                     {
                         sLock = true;
-                        Thread.Sleep(Time.Subtract(DateTime.Now).Milliseconds);
+                        Thread.Sleep((int)Math.Max(0, Time.Subtract(DateTime.Now).TotalMilliseconds));
                     }
                 }
             }
