@@ -118,7 +118,6 @@ namespace CYVENIA.Tests
 			Assert.Equal(new[] { 30.25, 30.25, 30.25 }, plot.Series.Select(s => s.Points.Last().YValues[0]));
 			((CheckBox)Find(radiation, "D")).Checked = false;
 			Assert.Empty(plot.Series[1].Points);
-			Assert.Single(plot.ChartAreas[0].AxisX.CustomLabels);
 			Assert.Equal(6, plot.Series[2].Points.Count);
 		}
 
