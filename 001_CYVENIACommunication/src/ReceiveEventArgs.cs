@@ -9,7 +9,7 @@ namespace CYVENIA.Communication
 		private readonly Exception ReceiveException;
 		private readonly DateTime dTime = DateTime.Now;
 
-		public DateTime Kali
+		public DateTime Time
 		{
 			get { return dTime; }
 		}

@@ -8,7 +8,7 @@ namespace CYVENIA.Communication
 	{
 		private readonly DateTime dTime = System.DateTime.Now;
 
-		public DateTime Kali
+		public DateTime Time
 		{
 			get { return dTime; }
 		}

@@ -28,7 +28,7 @@ namespace CYVENIA.Communication {
         /// stack, which restores wire order. A non-digit byte read after a packet is pushed back
         /// here, so it carries over to the next call.
         /// </summary>
-        private System.Collections.Generic.Stack<byte> Xxx = new Stack<byte>();
+        private System.Collections.Generic.Stack<byte> pending = new Stack<byte>();
         /// <summary>
         /// Fixed work area for Read_0x20_0x0D_Packet. A packet longer than 0x4000 bytes before its
         /// carriage return ends that method with an exception.
@@ -36,7 +36,7 @@ namespace CYVENIA.Communication {
         private byte[]                                                                                      buffer = new byte[0x4000];
         /// <summary>
         /// Holds one byte read after a packet when that byte was not a channel digit.
-        /// ReadPacket________ takes it before reading the port again. Zero means nothing is held.
+        /// ReadPacketFromStart takes it before reading the port again. Zero means nothing is held.
         /// </summary>
         private int previous;
 
@@ -139,9 +139,9 @@ namespace CYVENIA.Communication {
                     bfr.Clear();
                     bfr.Push( (byte)b );
 
-                    while( Xxx.Count > 0 ) {
+                    while( pending.Count > 0 ) {
 
-                        byte b1 = Xxx.Pop();
+                        byte b1 = pending.Pop();
 
                         if( b1 == ' ' )     {       // the end of packet
 
@@ -172,7 +172,7 @@ namespace CYVENIA.Communication {
                                         packet = new Packet(packet.Data, bb & 0x0F);
                                     }
                                     else {
-                                        Xxx.Push( (byte)bb );
+                                        pending.Push( (byte)bb );
                                     }
                                 } catch ( Exception ) {
                                 } finally {
@@ -185,21 +185,21 @@ namespace CYVENIA.Communication {
                             bfr.Push( b1 );
                         }
                     }
-                    Xxx.Clear();
+                    pending.Clear();
                 }
                 else {
                     tail = " default: ";
-                    Xxx.Push( (byte)b );
+                    pending.Push( (byte)b );
                 }
             }
-            throw new InvalidOperationException( "КОНЦА пакета не поймали " + tail + Xxx.Count.ToString());
+            throw new InvalidOperationException( "КОНЦА пакета не поймали " + tail + pending.Count.ToString());
         }
 
-        private Packet ReadPacket________()
+        private Packet ReadPacketFromStart()
         {
 
             var stack = new Stack<Int32>();
-            string string1 = "";
+            string dump = "";
             while( serialPort.BytesToRead > 0 )
             {
                 int num = previous > 0 ? previous : serialPort.ReadByte();
@@ -215,9 +215,9 @@ namespace CYVENIA.Communication {
                 }
 
             }
-            while( stack.Count > 0 ) string1 = string1 + stack.Pop().ToString("X2") + ", ";
+            while( stack.Count > 0 ) dump = dump + stack.Pop().ToString("X2") + ", ";
 
-            throw new InvalidOperationException( "The start of packet was not received" + string1 );
+            throw new InvalidOperationException( "The start of packet was not received" + dump );
 
         }
 
@@ -366,24 +366,24 @@ namespace CYVENIA.Communication {
             int retry = 50;
             for( int index = 0; index < buffer.Length; ++index )
             {
-                var num1 = serialPort.ReadByte();
-                if( num1 == '\r' )
+                var character = serialPort.ReadByte();
+                if( character == '\r' )
                 {
-                    int num2 = index - 2;
-                    var num3 = ( ( buffer[ index - 2 ] & 0x0F ) << 4) + ( buffer[ index - 1 ] & 0x0F );
+                    int count8 = index - 2;
+                    var msg_8 = ( ( buffer[ index - 2 ] & 0x0F ) << 4) + ( buffer[ index - 1 ] & 0x0F );
                     // && binds tighter than ||. CRC08Wrong is accepted only when the first byte is
                     // '3' or '0', while a CRC08 match is accepted alone.
-                    if( num3 == Custom.CRC08( buffer, (int)num2 ) || num3 == Custom.CRC08Wrong( buffer, 0, (int)num2 )  &&  ( buffer[0] == '3' || buffer[0] == '0') )
+                    if( msg_8 == Custom.CRC08( buffer, count8 ) || msg_8 == Custom.CRC08Wrong( buffer, 0, count8 )  &&  ( buffer[0] == '3' || buffer[0] == '0') )
                     {
                         int channel = 0;
                         do {
                             if( serialPort.BytesToRead > 0 ) {
-                                num1 = serialPort.ReadByte();
-                                if( num1 <'9' && '0' < num1 ) {
-                                    channel = num1 & 0x0F;
+                                character = serialPort.ReadByte();
+                                if( character <'9' && '0' < character ) {
+                                    channel = character & 0x0F;
                                 }
                                 else {
-                                    previous = (int)num1;
+                                    previous = character;
                                 }
                                 retry = 0;
                             }
@@ -395,28 +395,28 @@ namespace CYVENIA.Communication {
                         }
                         while( retry > 0 );
 
-                        byte[] array = new byte[num2];
-                        Array.Copy( buffer , array , (int)num2);
+                        byte[] array = new byte[count8];
+                        Array.Copy( buffer , array , count8);
                         return new Packet( array , channel );
                     }
                     else {
                         // Four CRC16 digits need at least five bytes before the return.
                         if( index > 4) {
-                            var num5 = (GetDigit(buffer[ index - 4]) << 12) + (GetDigit(buffer[ index - 3]) << 8) + (GetDigit(buffer[ index - 2]) << 4) + GetDigit(buffer[ index - 1]);
-                            Int32 num4;
-                            if( num5 == Custom.CRC16(buffer, num4 = index - 4) )
+                            var msg_16 = (GetDigit(buffer[ index - 4]) << 12) + (GetDigit(buffer[ index - 3]) << 8) + (GetDigit(buffer[ index - 2]) << 4) + GetDigit(buffer[ index - 1]);
+                            Int32 count16;
+                            if( msg_16 == Custom.CRC16(buffer, count16 = index - 4) )
                             {
-                                int _value = GetDigit(buffer[0]);
-                                byte[] array = new byte[num4 - 1];
+                                int channel = GetDigit(buffer[0]);
+                                byte[] array = new byte[count16 - 1];
                                 System.Array.Copy( buffer, 1, array, 0, array.Length );
-                                return new Packet(array, _value);
+                                return new Packet(array, channel);
                             }
                         }
                     }
                     throw new InvalidOperationException( "CRC Error" );
                 }
-                else if(num1 == ' ') return Read_0x20_0x0D_Packet();
-                    else buffer[ index ] = (byte)num1; 
+                else if(character == ' ') return Read_0x20_0x0D_Packet();
+                    else buffer[ index ] = (byte)character; 
             }
             throw new InvalidOperationException( "The end of packet was not received" );
         }

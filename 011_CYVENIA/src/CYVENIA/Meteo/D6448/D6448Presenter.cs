@@ -259,15 +259,15 @@ namespace CYVENIA.Meteo.D6448
 
 					// Recorded at the timeout's own time, because the instrument holds no new
 					// measurement.
-					recorder.Record(this.instrument, timeout.Kali);
+					recorder.Record(this.instrument, timeout.Time);
 					former = " P2. ";
 					if(DataElement.Country=="RU")//временно устраивает
 					{
 						if (this.nFM == DateTime.MinValue)
 						{
-							this.nFM = e.Kali.Subtract(e.Kali.TimeOfDay);
+							this.nFM = e.Time.Subtract(e.Time.TimeOfDay);
 							this.nFM = this.nFM.AddMinutes(
-								(int)(e.Kali.TimeOfDay.TotalMinutes / 5 + 1) * 5);//округление в большую сторону
+								(int)(e.Time.TimeOfDay.TotalMinutes / 5 + 1) * 5);//округление в большую сторону
 						
 							this._fmo = null;
 							//--------по 5 минут---------
@@ -281,7 +281,7 @@ namespace CYVENIA.Meteo.D6448
 						former = " P3. ";
 						// A slot that ends during a timeout is written with the TimeOut state,
 						// whatever states it saw.
-						if (e.Kali > this.nFM)
+						if (e.Time > this.nFM)
 						{
 							//--------начало по 5 мин-----
 							five_minute_state = SF11.State.TimeOut; //-"TimeOutState"
