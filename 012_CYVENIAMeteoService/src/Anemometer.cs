@@ -93,7 +93,7 @@ namespace CYVENIA.Meteo.Service
             // ccwdiv gets the reading with the most negative Difference from the average
             // direction, acwdiv the most positive. Both stay null when no reading in the window
             // differs.
-            foreach(Wind w in s_measurings)
+            foreach(Wind w in measurings)
             {
                 // The window is counted back from DateTime.Now, not from the time of the newest
                 // reading.
@@ -120,7 +120,7 @@ namespace CYVENIA.Meteo.Service
             Vector vect = new Vector();
             double spd = 0;
             int count = 0;
-            foreach(Wind w in s_measurings)
+            foreach(Wind w in measurings)
             {
                 if((DateTime.Now - w.Time).TotalMinutes <= minor)
                 {
@@ -145,11 +145,11 @@ namespace CYVENIA.Meteo.Service
 
         private Wind GetGust()
         {
-            if(s_measurings.Count > 0)
+            if(measurings.Count > 0)
             {
                 // Peek seeds max with a real element so that every compare has two values.
-                Wind max = s_measurings.Peek();
-                foreach(Wind w in s_measurings)
+                Wind max = measurings.Peek();
+                foreach(Wind w in measurings)
                 {
                     max = Wind.Max(max, w);
                 }

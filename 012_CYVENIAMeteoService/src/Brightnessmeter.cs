@@ -34,14 +34,14 @@ namespace CYVENIA.Meteo.Service
             get
             {
                 // Averages every stored measuring. With none stored it returns 0 rather than null.
-                if(s_measurings.Count > 0)
+                if(measurings.Count > 0)
                 {
                     double sum = 0;
-                    foreach(Brightness b in s_measurings)
+                    foreach(Brightness b in measurings)
                     {
                         sum += b.Luminance;
                     }
-                    return new Brightness(sum / s_measurings.Count);
+                    return new Brightness(sum / measurings.Count);
                 }
                 else
                 {

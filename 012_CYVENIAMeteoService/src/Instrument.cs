@@ -4,16 +4,16 @@ using System.Collections.Generic;
 namespace CYVENIA.Meteo.Service
 {
 	/// <summary>
-	/// Base for a device that keeps its latest reading and, when enabled, a history queue h. The
-	/// queue is trimmed by count when countPeriod &gt; 0, or by age in minutes when period &gt; 0.
+	/// Base for a device that keeps its latest reading and, when enabled, a history queue of
+	/// measurings. The queue is trimmed by count when countPeriod &gt; 0, or by age in minutes
+	/// when period &gt; 0.
 	/// </summary>
 	public abstract class Instrument<T> : MarshalByRefObject, IInstrument where T: Measuring
 	{
 		protected T measuring;
 		protected int period = 0;
 		protected int countPeriod = 0;
-		protected Queue<T> h = new Queue<T>();
-		protected Queue<T> s_measurings { get { return h; } }
+		protected Queue<T> measurings = new Queue<T>();
 	
 
 		public Instrument()
@@ -28,7 +28,7 @@ namespace CYVENIA.Meteo.Service
 		{
 			this.period = instrument.period;
 			this.countPeriod = instrument.countPeriod;
-			this.h = new Queue<T>(instrument.h);
+			this.measurings = new Queue<T>(instrument.measurings);
 		}
 
 		private EventHandler packetReadin;
@@ -92,22 +92,22 @@ namespace CYVENIA.Meteo.Service
 			this.measuring = measuring;
 			if (countPeriod > 0)
 			{
-				h.Enqueue(measuring);
-				while (h.Count > countPeriod)
+				measurings.Enqueue(measuring);
+				while (measurings.Count > countPeriod)
 				{
-					h.Dequeue();
+					measurings.Dequeue();
 				}
 			}
 			if (period > 0)
 			{
 				if (countPeriod <= 0)
-					h.Enqueue(measuring);
+					measurings.Enqueue(measuring);
 				// The queue is never empty here, because the current reading was just enqueued and
 				// its own age is 0. Example: with period 60, a reading 61 minutes older than the
 				// newest one is dropped.
-				while ((measuring.Time - h.Peek().Time).TotalMinutes > period)
+				while ((measuring.Time - measurings.Peek().Time).TotalMinutes > period)
 				{
-					h.Dequeue();
+					measurings.Dequeue();
 				}
 			}
 		}

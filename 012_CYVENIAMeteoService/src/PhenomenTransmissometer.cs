@@ -18,18 +18,18 @@ namespace CYVENIA.Meteo.Service
             get
             {
                 // Falls back to the latest measuring when no history is stored or the period is 0.
-                if(s_measurings.Count == 0 || period == 0)
+                if(measurings.Count == 0 || period == 0)
                 {
                     return Measuring;
                 }
                 else
                 {
                     double sum = 0;
-                    foreach(Visibility v in s_measurings)
+                    foreach(Visibility v in measurings)
                     {
                         sum += v.MVR;
                     }
-                    return new Visibility(sum / s_measurings.Count);
+                    return new Visibility(sum / measurings.Count);
                 }
             }
         }

@@ -33,16 +33,16 @@ namespace CYVENIA.Meteo.Service
 		{
 			get
 			{
-				if (this.h.Count > 0)
+				if (this.measurings.Count > 0)
 				{
 					double sum = 0;
-					foreach (Sunlight elem in this.h)
+					foreach (Sunlight elem in this.measurings)
 					{
 						sum += elem.Radiation;
 					}
 					// Total is the mean radiation over the window multiplied by 3.6, not a plain
 					// sum. An empty window gives 0.
-					return new Sunlight(3.6 * (sum / this.h.Count));
+					return new Sunlight(3.6 * (sum / this.measurings.Count));
 				}
 				else
 				{

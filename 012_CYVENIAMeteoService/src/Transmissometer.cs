@@ -14,14 +14,14 @@ namespace CYVENIA.Meteo.Service
             {
                 // With no history or a zero period, the latest measurement stands in for the
                 // average.
-                if (h.Count == 0 || period == 0)
+                if (measurings.Count == 0 || period == 0)
                     return Measuring;
 
                 var value = 0.0;
-                foreach (var m in h)
+                foreach (var m in measurings)
                     value += m.MVR;
 
-                return new Visibility(value / h.Count);
+                return new Visibility(value / measurings.Count);
             }
         }
 
