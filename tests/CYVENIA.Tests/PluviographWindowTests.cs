@@ -83,7 +83,7 @@ namespace CYVENIA.Tests
 					Assert.Equal("-1.0", Value(form, "t2"));
 					Send(pair, port, "b0+235-010006000");
 					object presenter = Field(form, "presenter");
-					presenter.GetType().GetField("nFM", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(presenter, DateTime.Now.AddMinutes(-1));
+					presenter.GetType().GetField("nextFiveMinutes", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(presenter, DateTime.Now.AddMinutes(-1));
 					Send(pair, port, "b0+235-010006000");
 					string temp = Directory.GetDirectories(Path.Combine(Folder, "DATA"), "*", SearchOption.AllDirectories).Single(d => d.EndsWith("Осадкомер (RU)"));
 					string line = File.ReadAllLines(Directory.GetFiles(temp).Single()).Single();

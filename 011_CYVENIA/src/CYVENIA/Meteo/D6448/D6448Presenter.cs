@@ -27,12 +27,12 @@ namespace CYVENIA.Meteo.D6448
 		/// Start of the next five-minute slot. MinValue means no slot has been started yet, so the
 		/// first packet in RU mode opens one.
 		/// </summary>
-		DateTime nFM = DateTime.MinValue;
+		DateTime nextFiveMinutes = DateTime.MinValue;
 		/// <summary>
 		/// Last weight reading in millimetres. Null after a timeout, so the next increase is not
 		/// added to the sum.
 		/// </summary>
-		double? _fmo = 0;
+		double? lastMillimetres = 0;
 		double five_minute_temperature;
 		double five_minute_sum;
 		SF11.State five_minute_state;
@@ -40,7 +40,7 @@ namespace CYVENIA.Meteo.D6448
 		/// Counts how many packets arrived in the slot for each device state.
 		/// </summary>
 		System.Collections.Hashtable summ_state = new System.Collections.Hashtable();
-		SF11 xSF11 = new SF11();
+		SF11 fiveMinuteInstrument = new SF11();
 		
 
 		public D6448Presenter(string name, D6448Interface iView, CYVENIA.Communication.ILink iLink, System.Xml.XmlElement xmlElement)
@@ -124,16 +124,14 @@ namespace CYVENIA.Meteo.D6448
 			// processing stopped.
 			string former = " A00. ";
 			string buf_test;
-			DateTime DateTimeYCbolnencsHBOFFcet = DateTime.Now;
-			buf_test = DateTimeYCbolnencsHBOFFcet.ToString();
+			DateTime now = DateTime.Now;
+			buf_test = now.ToString();
 			
 			try
 			{
 				//---Начало  для тестирования связи----
 				buf_test = buf_test + " " + e.Packet.ToString();
 				//Конец  для тестирования связи-------
-
-				D6448Interface iView = (D6448Interface)this.iView; 
 
 				this.instrument.Readin(e.Packet.Data);
 
@@ -146,15 +144,15 @@ namespace CYVENIA.Meteo.D6448
 				if(DataElement.Country =="RU")
 				{
 					former = " A11. ";
-					if (this.nFM == DateTime.MinValue)
+					if (this.nextFiveMinutes == DateTime.MinValue)
 					{
-						this.nFM = e.Packet.Time.Subtract(e.Packet.Time.TimeOfDay);
+						this.nextFiveMinutes = e.Packet.Time.Subtract(e.Packet.Time.TimeOfDay);
 						// Rounds up to the next five-minute mark. At 10:07 the mark is 10:10; at
 						// exactly 10:05 it is 10:10, not 10:05.
-						this.nFM = this.nFM.AddMinutes(
+						this.nextFiveMinutes = this.nextFiveMinutes.AddMinutes(
 							(int)(e.Packet.Time.TimeOfDay.TotalMinutes / 5 + 1) * 5);//округление в большую сторону
 						
-						this._fmo = instrument.Measuring.Millimetres;
+						this.lastMillimetres = instrument.Measuring.Millimetres;
 						//--------по 5 минут---------
 						this.five_minute_sum = 0;
 						summ_state.Clear();
@@ -164,9 +162,9 @@ namespace CYVENIA.Meteo.D6448
 					}
 
 					// Closes a slot only once a packet is later than its mark. After a long gap,
-					// only one slot is written, for the old mark, and nFM moves on by a single
-					// step.
-					if (e.Packet.Time > this.nFM)
+					// only one slot is written, for the old mark, and nextFiveMinutes moves on by a
+					// single step.
+					if (e.Packet.Time > this.nextFiveMinutes)
 					{
 						former = " A21. ";
 						//--------начало по 5 мин-----
@@ -195,27 +193,27 @@ namespace CYVENIA.Meteo.D6448
 						}
 
 						former = " A22. ";
-						this.xSF11.SetTempData(five_minute_sum, five_minute_temperature, five_minute_state);
+						this.fiveMinuteInstrument.SetTempData(five_minute_sum, five_minute_temperature, five_minute_state);
 						former = " A23. ";
-						this.recorder.RecordTemp(this.xSF11, this.nFM, GetTempPath(this.Name + DataElement.Country));
+						this.recorder.RecordTemp(this.fiveMinuteInstrument, this.nextFiveMinutes, GetTempPath(this.Name + DataElement.Country));
 
 						this.five_minute_sum = 0;
 						summ_state.Clear();
 						
 						//обновляем константы
-						this.nFM = this.nFM.AddMinutes(5);//переходим на следующую 5-минутку 
+						this.nextFiveMinutes = this.nextFiveMinutes.AddMinutes(5);//переходим на следующую 5-минутку 
 						//--------конец по 5 мин--------
 					}
 			
 					former = " A12. ";
 					// Only increases are added, each rounded to 0.1 mm. A drop in weight adds
 					// nothing to the sum.
-					if (this._fmo != null && instrument.Measuring.Millimetres > this._fmo)
+					if (this.lastMillimetres != null && instrument.Measuring.Millimetres > this.lastMillimetres)
 					{
-						this.five_minute_sum += Math.Round(instrument.Measuring.Millimetres - (double)this._fmo, 1);
+						this.five_minute_sum += Math.Round(instrument.Measuring.Millimetres - (double)this.lastMillimetres, 1);
 					}
 
-					this._fmo = instrument.Measuring.Millimetres;
+					this.lastMillimetres = instrument.Measuring.Millimetres;
 					this.five_minute_temperature = instrument.T1;
 					// The current packet is counted in the next slot's state tally, because the
 					// tally was cleared above.
@@ -263,13 +261,13 @@ namespace CYVENIA.Meteo.D6448
 					former = " P2. ";
 					if(DataElement.Country=="RU")//временно устраивает
 					{
-						if (this.nFM == DateTime.MinValue)
+						if (this.nextFiveMinutes == DateTime.MinValue)
 						{
-							this.nFM = e.Time.Subtract(e.Time.TimeOfDay);
-							this.nFM = this.nFM.AddMinutes(
+							this.nextFiveMinutes = e.Time.Subtract(e.Time.TimeOfDay);
+							this.nextFiveMinutes = this.nextFiveMinutes.AddMinutes(
 								(int)(e.Time.TimeOfDay.TotalMinutes / 5 + 1) * 5);//округление в большую сторону
 						
-							this._fmo = null;
+							this.lastMillimetres = null;
 							//--------по 5 минут---------
 							this.five_minute_sum = 0;
 							summ_state.Clear();
@@ -281,25 +279,23 @@ namespace CYVENIA.Meteo.D6448
 						former = " P3. ";
 						// A slot that ends during a timeout is written with the TimeOut state,
 						// whatever states it saw.
-						if (e.Time > this.nFM)
+						if (e.Time > this.nextFiveMinutes)
 						{
 							//--------начало по 5 мин-----
 							five_minute_state = SF11.State.TimeOut; //-"TimeOutState"
-							this.xSF11.SetTempData(five_minute_sum, five_minute_temperature, five_minute_state);
-							this.recorder.RecordTemp(this.xSF11, this.nFM, GetTempPath(this.Name + DataElement.Country));
+							this.fiveMinuteInstrument.SetTempData(five_minute_sum, five_minute_temperature, five_minute_state);
+							this.recorder.RecordTemp(this.fiveMinuteInstrument, this.nextFiveMinutes, GetTempPath(this.Name + DataElement.Country));
 							
 							this.five_minute_sum = 0;
 							summ_state.Clear();
 
 							//обновляем константы
-							this.nFM = this.nFM.AddMinutes(5);//переходим на следующую 5-минутку 
+							this.nextFiveMinutes = this.nextFiveMinutes.AddMinutes(5);//переходим на следующую 5-минутку 
 							//--------конец по 5 мин--------
 						}
 				
 					}
 					former = " P4. ";
-
-					D6448Interface iView = (D6448Interface)this.iView; 
 					iView.SetData(
 						instrument.Rainfall == null ? (double?)null : instrument.Rainfall.Millimetres,
 						null,
@@ -347,7 +343,7 @@ namespace CYVENIA.Meteo.D6448
 			sw.Close();
 		}
 		//---Конец
-		private void Raschet(Object input) 
+		private void ShowMessage(Object input) 
 		{
 			MyMessage dlg = new MyMessage((string)input);
 			dlg.ShowDialog();

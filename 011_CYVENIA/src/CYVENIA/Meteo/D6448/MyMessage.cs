@@ -5,7 +5,7 @@ namespace CYVENIA.Meteo.D6448
 {
 	public class MyMessage : System.Windows.Forms.Form
 	{
-		private System.Windows.Forms.Label labelVersion = new System.Windows.Forms.Label();
+		private System.Windows.Forms.Label labelMessage = new System.Windows.Forms.Label();
 
 		/// <summary>
 		/// The message text fills the whole form. Font charset 204 is the Cyrillic charset, so
@@ -15,17 +15,17 @@ namespace CYVENIA.Meteo.D6448
 		{
 			this.SuspendLayout();
 
-			this.labelVersion.Dock = System.Windows.Forms.DockStyle.Fill;
-			this.labelVersion.Font = new System.Drawing.Font("Tahoma", 12F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(204)));
-			this.labelVersion.BackColor = System.Drawing.SystemColors.GradientActiveCaption;
+			this.labelMessage.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.labelMessage.Font = new System.Drawing.Font("Tahoma", 12F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(204)));
+			this.labelMessage.BackColor = System.Drawing.SystemColors.GradientActiveCaption;
 			
-			this.labelVersion.ForeColor = System.Drawing.SystemColors.ControlText;
-			this.labelVersion.Name = "labelVersion";
-			this.labelVersion.TabIndex = 0;
-			this.labelVersion.Text = input;
-			this.labelVersion.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+			this.labelMessage.ForeColor = System.Drawing.SystemColors.ControlText;
+			this.labelMessage.Name = "labelMessage";
+			this.labelMessage.TabIndex = 0;
+			this.labelMessage.Text = input;
+			this.labelMessage.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			
-			this.Controls.Add(this.labelVersion);
+			this.Controls.Add(this.labelMessage);
 
 			// ResumeLayout(false) adds the label without forcing an immediate layout pass.
 			this.ResumeLayout(false);
