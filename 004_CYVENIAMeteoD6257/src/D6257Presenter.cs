@@ -44,7 +44,6 @@ namespace CYVENIA.Meteo.D6257
                 instrument.Readin(e.Packet.Data);
                 recorder.Record(instrument, instrument.Shining.TrueTime);
                 string status = Translation(instrument.DeviceState);
-                iView.GetType();
                 iView.SetData(instrument.Shining, instrument.StartShining, instrument.Duration, instrument.EndShining, instrument.DayDuration, status);
             }
             catch (ReceiveTimeoutException e1)
@@ -61,7 +60,6 @@ namespace CYVENIA.Meteo.D6257
                         recorder.Record(instrument, instrument.LastPacket.Value);
                     }
                 }
-                iView.GetType();
                 iView.SetData(null, instrument.StartShining, instrument.Duration, instrument.EndShining, instrument.DayDuration, e1.Message);
                 iView.Status = e1.Message;
             }
@@ -74,17 +72,17 @@ namespace CYVENIA.Meteo.D6257
         {
             // Each fault flag sets its own Russian text; with no flag set the device is reported
             // as working. A full stop is always appended.
-            string stauts = "";
+            string status = "";
             if ((State & VK05.State.TempBoundless) != 0)
             {
-                stauts = "Выход за пределы температуры (меньше 5°С и больше 50°С)";
+                status = "Выход за пределы температуры (меньше 5°С и больше 50°С)";
             }
-            if (stauts.Length == 0)
+            if (status.Length == 0)
             {
-                stauts= "Исправен";
+                status= "Исправен";
             }
-            stauts+= ".";
-            return stauts;
+            status+= ".";
+            return status;
         }
     }
 }

@@ -98,7 +98,7 @@ namespace CYVENIA.Tests
 			link.Open();
 			Until(() => Value(form, "maximum") == "12.3 / 45");
 
-			Command<Form1>(form, "Период осреднения", dialog =>
+			Command<PeriodForm>(form, "Период осреднения", dialog =>
 			{
 				Assert.Equal(5, dialog.Period);
 				dialog.Period = 7;

@@ -33,11 +33,11 @@ namespace CYVENIA.Meteo.D6307
         {
             // Thresholds from 08:00 are a single "2500"; from 20:00 they are the list "500; 1000;
             // 1500;".
-            TimeOfDayCriteria m = new TimeOfDayCriteria(new TimeSpan(8, 0, 0), "2500");
+            TimeOfDayCriteria day = new TimeOfDayCriteria(new TimeSpan(8, 0, 0), "2500");
 
-            TimeOfDayCriteria e = new TimeOfDayCriteria(new TimeSpan(20, 0, 0), "500; 1000; 1500;");
+            TimeOfDayCriteria night = new TimeOfDayCriteria(new TimeSpan(20, 0, 0), "500; 1000; 1500;");
 
-            criteria = new H24StormsCriteria(m, e);
+            criteria = new H24StormsCriteria(day, night);
         }
         
         
@@ -74,8 +74,8 @@ namespace CYVENIA.Meteo.D6307
 
                      _iView.SetData
                              (
-                                 (Int32)((Transmissometer)_instrument).Averaged.MVR,
-                                 ((Transmissometer)_instrument).Averaged.RoundingIAW824,
+                                 (Int32)_instrument.Averaged.MVR,
+                                 _instrument.Averaged.RoundingIAW824,
                                  Int32.Parse(_instrument.InstantValue),
                                  Int32.Parse(_instrument.Brightness),
                                  message

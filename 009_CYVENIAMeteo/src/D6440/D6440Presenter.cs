@@ -25,9 +25,9 @@ namespace CYVENIA.Meteo.D6440
 
         static D6440Presenter() 
         {
-          TimeOfDayCriteria critGreater   = new TimeOfDayCriteria(new TimeSpan(08,00,00), "700");
-          TimeOfDayCriteria critLess      = new TimeOfDayCriteria(new TimeSpan(20,00,00), "400");
-          criteria = new H24StormsCriteria(critGreater, critLess);
+          TimeOfDayCriteria day   = new TimeOfDayCriteria(new TimeSpan(08,00,00), "700");
+          TimeOfDayCriteria night = new TimeOfDayCriteria(new TimeSpan(20,00,00), "400");
+          criteria = new H24StormsCriteria(day, night);
         }
 
         public string Minor { get { return instrument.Minor.ToString(); } }
@@ -46,9 +46,9 @@ namespace CYVENIA.Meteo.D6440
           int period = 2;
           if (xmlElement != null)
           {
-            XmlElement elmGeo = (XmlElement)xmlElement.SelectSingleNode("Minor");
-            if (elmGeo != null)
-              int.TryParse(elmGeo.InnerText, out period);
+            XmlElement elmMinor = (XmlElement)xmlElement.SelectSingleNode("Minor");
+            if (elmMinor != null)
+              int.TryParse(elmMinor.InnerText, out period);
           }
           return period;
         }
@@ -56,11 +56,11 @@ namespace CYVENIA.Meteo.D6440
 
         public void SetPeriod()
         {
-          Form1 wind = new Form1();
-          wind.Period = instrument.Minor;
-          if (wind.ShowDialog() == DialogResult.OK)
+          PeriodForm dialog = new PeriodForm();
+          dialog.Period = instrument.Minor;
+          if (dialog.ShowDialog() == DialogResult.OK)
           {
-            instrument.Minor = wind.Period;
+            instrument.Minor = dialog.Period;
           }
 
 

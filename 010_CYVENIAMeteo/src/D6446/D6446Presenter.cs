@@ -23,7 +23,6 @@ namespace CYVENIA.Meteo.D6446 {
 		/// </summary>
 		protected override void PacketReceived(object sender,ReceiveEventArgs e) {
 			try {
-				iView.GetType();
 				instrument.Readin(e.Packet.Data);
 				recorder.Record(instrument,instrument.Measuring.Time);
 				string Translate=Translation(instrument.DeviceState);

@@ -3,11 +3,11 @@ using System.Windows.Forms;
 namespace CYVENIA.Meteo.D6440
 {
     /// <summary>Период осреднения: целые минуты от 1 до 10.</summary>
-    public class Form1 : Form
+    public class PeriodForm : Form
     {
         readonly NumericUpDown period = new NumericUpDown { Minimum = 1, Maximum = 10, Left = 12, Top = 32, Width = 80 };
 
-        public Form1()
+        public PeriodForm()
         {
             Text = "Период осреднения";
             FormBorderStyle = FormBorderStyle.FixedDialog;
