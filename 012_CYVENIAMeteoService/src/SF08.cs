@@ -139,10 +139,7 @@ namespace CYVENIA.Meteo.Service
 				// i_temperature.
 				if (subchannel > 0)
 				{
-					// Of these three indices only i_temperature is used, for the length check.
-					int i_first_channel = 3 + 6 * subchannel;
 					int i_temperature = 3 + 6 * subchannel + 6;
-					int i_second_channel = i_temperature + 3;
 					if (sf08_packet.Length < i_temperature)
 					{
 						throw new ArgumentOtherDeviceException();

@@ -105,12 +105,10 @@ namespace CYVENIA.Meteo.Service
 				#region Get Precipitation
 
 				Int32 m = Custom.GetInteger(packet, 10, 6);
-				double mm = m / 100.0;
-				// The raw count divided by 2000 gives millimetres. Example: 4000 gives 2.0 mm. The
-				// value divided by 100 is not used further.
-				double mm2 = m / 2000.0;
+				// The raw count divided by 2000 gives millimetres. Example: 4000 gives 2.0 mm.
+				double mm = m / 2000.0;
 
-				Precipitation c = new Precipitation(mm2);
+				Precipitation c = new Precipitation(mm);
 
 				// A faulty status still feeds the reading to the rain logic; both branches behave
 				// the same.

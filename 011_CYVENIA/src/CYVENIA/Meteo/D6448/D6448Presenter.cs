@@ -124,8 +124,7 @@ namespace CYVENIA.Meteo.D6448
 			// processing stopped.
 			string former = " A00. ";
 			string buf_test;
-			DateTime now = DateTime.Now;
-			buf_test = now.ToString();
+			buf_test = DateTime.Now.ToString();
 			
 			try
 			{
