@@ -14,6 +14,6 @@ namespace CYVENIA.Meteo.Service
     /// При получении ответа прибора о записи
     /// <para>Вывести окно или сообщение с ответом прибора.</para>
     /// </summary>
-    void MassageAnswerSensorColibrate();
+    void MessageAnswerSensorCalibrate();
   }
 }

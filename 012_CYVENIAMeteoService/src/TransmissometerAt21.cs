@@ -173,12 +173,12 @@ namespace CYVENIA.Meteo.Service
     /// <summary>
     /// Ответ прибора о записи
     /// </summary>
-    public string answerColibrate;
+    public string answerCalibrate;
 
     /// <summary>
     /// Интерфейс для доступа к диалоговому окну калибровки датчика
     /// </summary>
-    public ICalibrationDialogD6307 _AnswerKolibrate = null;
+    public ICalibrationDialogD6307 CalibrationDialog = null;
 
     public TransmissometerAt21() { }
 
@@ -205,24 +205,24 @@ namespace CYVENIA.Meteo.Service
       if (packet == null) throw new ArgumentNullException();
 
       // Eight-byte packets are calibration replies. Each is matched against the two fixed replies
-      // and answerColibrate is reset first, so an unmatched reply leaves it null.
+      // and answerCalibrate is reset first, so an unmatched reply leaves it null.
       if (packet.Length == 8)
       {
-        answerColibrate = null;
+        answerCalibrate = null;
 
         if (EqByte(new byte[8] { 0x30, 0x31, 0x30, 0x4F, 0x4B, 0x30, 0x30, 0x30 }, packet))
-          answerColibrate = "OK: " + Encoding.ASCII.GetString(new byte[8] { 0x30, 0x31, 0x30, 0x4F, 0x4B, 0x30, 0x30, 0x30 });
+          answerCalibrate = "OK: " + Encoding.ASCII.GetString(new byte[8] { 0x30, 0x31, 0x30, 0x4F, 0x4B, 0x30, 0x30, 0x30 });
 
         else
           if (EqByte(new byte[8] { 0x30, 0x31, 0x30, 0x45, 0x52, 0x52, 0x30, 0x30 }, packet))
-            answerColibrate = "ERROR (0,8 < KPD < 0,12): " + Encoding.ASCII.GetString(new byte[8] { 0x30, 0x31, 0x30, 0x45, 0x52, 0x52, 0x30, 0x30 });
+            answerCalibrate = "ERROR (0,8 < KPD < 0,12): " + Encoding.ASCII.GetString(new byte[8] { 0x30, 0x31, 0x30, 0x45, 0x52, 0x52, 0x30, 0x30 });
 
         // When a calibration dialog is attached, the reply is handed to it and parsing stops with
         // false. Without a dialog an eight-byte packet falls through to the length check below and
         // throws.
-        if (_AnswerKolibrate != null)
+        if (CalibrationDialog != null)
         {
-          _AnswerKolibrate.MassageAnswerSensorColibrate();
+          CalibrationDialog.MessageAnswerSensorCalibrate();
           return false;
         }
       }

@@ -52,12 +52,12 @@ namespace CYVENIA.Tests
 			Assert.True(at21.IsBrightnessMode);
 			Assert.Equal("Необходима юстировка. ", at21.StatusMessage);
 			Assert.Throws<ArgumentOutOfRangeException>(() => at21.Readin(P("010OK000")));
-			Assert.Equal("OK: 010OK000", at21.answerColibrate);
+			Assert.Equal("OK: 010OK000", at21.answerCalibrate);
 			var dialog = new Dialog();
-			at21._AnswerKolibrate = dialog;
+			at21.CalibrationDialog = dialog;
 			Assert.False(at21.Readin(P("010ERR00")));
 			Assert.True(dialog.Answered);
-			Assert.StartsWith("ERROR", at21.answerColibrate);
+			Assert.StartsWith("ERROR", at21.answerCalibrate);
 			Assert.Equal(P("011001500"), at21.AssemblePackage(TransmissometerAt21.SelectedMode.WriteNefelometer, 1500));
 
 			Assert.Throws<ArgumentOtherDeviceException>(() => new SF01(SF01.Base.L100).Readin(P("2001234505678")));
@@ -69,7 +69,7 @@ namespace CYVENIA.Tests
 		{
 			public bool Answered;
 			public void PaketOn() { }
-			public void MassageAnswerSensorColibrate() { Answered = true; }
+			public void MessageAnswerSensorCalibrate() { Answered = true; }
 		}
 
 		[Fact]

@@ -92,7 +92,7 @@ namespace CYVENIA.Tests
 				SerialPair.Deliver(port);
 				Assert.Equal("OK: 010OK000", Value(dialog, "answer"));
 				dialog.Close();
-				Assert.Null(instrument._AnswerKolibrate);
+				Assert.Null(instrument.CalibrationDialog);
 
 				// Every message at once: the text wraps within the window, above the status line.
 				pair.Send(Frame(P("03?0725012345")));

@@ -28,12 +28,12 @@ namespace CYVENIA.Meteo.D6307
             write.Click += (s, e) => link.Write(instrument.AssemblePackage(modes[mode.SelectedIndex], (int)value.Value));
             Controls.AddRange(new Control[] { new Label { Text = "Режим:", Left = 12, Top = 14, AutoSize = true }, mode,
                 new Label { Text = "Значение:", Left = 12, Top = 44, AutoSize = true }, value, write, answer });
-            instrument._AnswerKolibrate = this;
+            instrument.CalibrationDialog = this;
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
-            instrument._AnswerKolibrate = null;
+            instrument.CalibrationDialog = null;
             base.OnFormClosed(e);
         }
 
@@ -52,9 +52,9 @@ namespace CYVENIA.Meteo.D6307
             ShowAnswer("Записано");
         }
 
-        public void MassageAnswerSensorColibrate()
+        public void MessageAnswerSensorCalibrate()
         {
-            ShowAnswer(instrument.answerColibrate);
+            ShowAnswer(instrument.answerCalibrate);
         }
     }
 }

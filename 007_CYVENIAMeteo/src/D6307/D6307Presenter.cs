@@ -85,9 +85,9 @@ namespace CYVENIA.Meteo.D6307
 
                      
 
-                     if (_instrument._AnswerKolibrate != null)
+                     if (_instrument.CalibrationDialog != null)
                      {
-                         _instrument._AnswerKolibrate.PaketOn();
+                         _instrument.CalibrationDialog.PaketOn();
                      }
 
                 }
