@@ -71,7 +71,7 @@ namespace CYVENIA.Meteo
         /// Write-only switch: true paints the text in the storm colour, false in the default
         /// colour.
         /// </summary>
-        public bool Sthorm
+        public bool Storm
         {
             set { this.ForeColor = value ? this.StormColor : this.DefaultColor; }
         }

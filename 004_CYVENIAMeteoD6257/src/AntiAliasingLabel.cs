@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace CYVENIA.Meteo.D6257
 {
     /// <summary>
-    /// Label that paints its text anti-aliased and shows "----" when no value is given; Sthorm
+    /// Label that paints its text anti-aliased and shows "----" when no value is given; Storm
     /// switches the text to a red warning colour.
     /// </summary>
     class AntiAliasingLabel : Label
@@ -39,7 +39,7 @@ namespace CYVENIA.Meteo.D6257
             }
             else
             {
-                // A missing value also clears any warning colour left by Sthorm.
+                // A missing value also clears any warning colour left by Storm.
                 ForeColor = DefaultColor;
                 Text = "----";
             }
@@ -70,7 +70,7 @@ namespace CYVENIA.Meteo.D6257
                 Text = "----";
             }
         }
-        public bool Sthorm
+        public bool Storm
         {
             set
             {

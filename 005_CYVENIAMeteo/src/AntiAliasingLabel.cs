@@ -20,7 +20,7 @@ namespace CYVENIA.Meteo
 		}
 		
 		/// <summary>
-		/// A present value keeps the colour last set through Sthorm; only null resets it to the
+		/// A present value keeps the colour last set through Storm; only null resets it to the
 		/// default and shows dashes.
 		/// </summary>
 		public void SetValue(int? value)
@@ -54,7 +54,7 @@ namespace CYVENIA.Meteo
 				Text = "----";
 			}
 		}
-		public bool Sthorm
+		public bool Storm
 		{
 			set		{ ForeColor = value ? StormColor : DefaultColor; }
 		}

@@ -29,7 +29,7 @@ namespace CYVENIA.Meteo
             else
             {
                 // A missing reading resets the colour so a stale storm red is not left on the
-                // dashes; a present value keeps whatever colour Sthorm last set.
+                // dashes; a present value keeps whatever colour Storm last set.
                 ForeColor = DefaultColor; 
                 Text = "----";
             }
@@ -62,7 +62,7 @@ namespace CYVENIA.Meteo
         /// <summary>
         /// Write-only: callers set storm state after the value, and only the colour changes.
         /// </summary>
-        public bool Sthorm
+        public bool Storm
         {
             set
             {

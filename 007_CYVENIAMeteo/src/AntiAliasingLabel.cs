@@ -29,7 +29,7 @@ namespace CYVENIA.Meteo
             if (value.HasValue)
             {
                 // A present value leaves ForeColor unchanged, so a storm colour set earlier stays
-                // until Sthorm is assigned again.
+                // until Storm is assigned again.
                 this.Text = value.ToString();
             }
             else
@@ -71,7 +71,7 @@ namespace CYVENIA.Meteo
         /// <summary>
         /// Write-only: true paints the text red (245, 10, 0), false restores MidnightBlue.
         /// </summary>
-        public bool Sthorm
+        public bool Storm
         {
             set
             {

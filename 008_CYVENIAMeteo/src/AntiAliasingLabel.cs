@@ -8,7 +8,7 @@ namespace CYVENIA.Meteo
 {
     /// <summary>
     /// Label that draws its text anti-aliased and shows "----" for a missing value; storm
-    /// highlighting goes through Sthorm.
+    /// highlighting goes through Storm.
     /// </summary>
     class AntiAliasingLabel : Label
     {
@@ -25,7 +25,7 @@ namespace CYVENIA.Meteo
         public void SetValue(int? value)
         {
             // A missing value also drops any storm colour; a present value keeps whatever colour
-            // Sthorm last set.
+            // Storm last set.
             if (!value.HasValue) { ForeColor = DefaultColor; Text = "----"; }
             else { Text = value.ToString(); }
         }
@@ -42,7 +42,7 @@ namespace CYVENIA.Meteo
         /// <summary>
         /// Write-only: only recolours the text, so set it after SetValue for a present value.
         /// </summary>
-        public bool Sthorm { set { this.ForeColor = value ? StormColor : DefaultColor; } }
+        public bool Storm { set { this.ForeColor = value ? StormColor : DefaultColor; } }
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null)) { components.Dispose(); }

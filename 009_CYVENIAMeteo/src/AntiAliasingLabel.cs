@@ -55,7 +55,7 @@ this.Text = "----";
 }
 }
 
-public bool Sthorm
+public bool Storm
 {
 // Write-only: setting false restores the normal colour, but the next SetValue with no reading also
 // resets it.

@@ -35,7 +35,7 @@ namespace CYVENIA.Meteo {
 				Text="----";
 			} else Text=value.Value.ToString(format,System.Globalization.CultureInfo.InvariantCulture);
 		}
-		public bool Sthorm { set { ForeColor=value?StormColor:DefaultColor; } }
+		public bool Storm { set { ForeColor=value?StormColor:DefaultColor; } }
 		protected override void Dispose(bool disposing) {
 			if(disposing&&components!=null) components.Dispose();
 			base.Dispose(disposing);

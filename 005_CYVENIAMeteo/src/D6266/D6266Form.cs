@@ -26,7 +26,7 @@ namespace CYVENIA.Meteo.D6266
 			Display(() =>
 			{
 				this.mvr.SetValue(mvr);
-				this.mvr.Sthorm = storm != null;
+				this.mvr.Storm = storm != null;
 				this.rounded.SetValue(rounded);
 				this.state.Text = state;
 			});

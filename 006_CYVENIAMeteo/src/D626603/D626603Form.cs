@@ -28,7 +28,7 @@ namespace CYVENIA.Meteo.D626603
             Display(() =>
             {
                 this.mvr.SetValue(mvr);
-                this.mvr.Sthorm = storm != null;
+                this.mvr.Storm = storm != null;
                 this.rounded.SetValue(rounded);
                 this.phenomen.Text = phenomen.HasValue ? SFL03.GetPhenomenRu(phenomen) : "----";
                 this.state.Text = state;

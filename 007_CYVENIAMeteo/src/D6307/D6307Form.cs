@@ -32,7 +32,7 @@ namespace CYVENIA.Meteo.D6307
             Display(() =>
             {
                 this.mvr.SetValue(mvr);
-                this.mvr.Sthorm = storm != null;
+                this.mvr.Storm = storm != null;
                 this.rounded.SetValue(rounded);
                 this.instant.SetValue(instant);
                 this.brightness.SetValue(brightness);

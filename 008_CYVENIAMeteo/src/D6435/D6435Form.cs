@@ -28,7 +28,7 @@ namespace CYVENIA.Meteo.D6435
             Display(() =>
             {
                 this.mvr.SetValue(mvr);
-                this.mvr.Sthorm = storm != null;
+                this.mvr.Storm = storm != null;
                 this.rounded.SetValue(rounded);
                 this.nearBase.SetValue(nearBase);
                 this.longBase.SetValue(longBase);

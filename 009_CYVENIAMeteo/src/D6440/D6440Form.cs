@@ -39,7 +39,7 @@ namespace CYVENIA.Meteo.D6440
             {
                 this.current.Text = WindText(current);
                 this.average.Text = WindText(average);
-                this.average.Sthorm = storm != null;
+                this.average.Storm = storm != null;
                 this.maximum.Text = WindText(maximum);
                 this.gust.Text = WindText(gust);
                 this.ccw.Text = WindText(ccw);

@@ -28,7 +28,7 @@ namespace CYVENIA.Meteo.D6446 {
 			Display(() => {
 				this.rainfall.SetValue(rainfall,"f2");
 				this.intensity.SetValue(intensity,"f3");
-				this.intensity.Sthorm=storm!=null;
+				this.intensity.Storm=storm!=null;
 				this.grams.SetValue(grams,"f1");
 				this.start.Text=Format(start);
 				this.duration.Text=Format(duration);

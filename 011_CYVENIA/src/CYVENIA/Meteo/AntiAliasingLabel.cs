@@ -10,7 +10,7 @@ namespace CYVENIA.Meteo
 	internal class AntiAliasingLabel : System.Windows.Forms.Label
 	{
 		/// <summary>
-		/// Text stays MidnightBlue until Sthorm is set; StormColor is used only while Sthorm is
+		/// Text stays MidnightBlue until Storm is set; StormColor is used only while Storm is
 		/// true.
 		/// </summary>
 		Color DefaultColor = Color.MidnightBlue;
@@ -74,7 +74,7 @@ namespace CYVENIA.Meteo
 		/// Write-only: it picks the text colour and does not touch Text, so it can be set before or
 		/// after SetValue.
 		/// </summary>
-		public bool Sthorm
+		public bool Storm
 		{
 			set
 			{
