@@ -28,7 +28,7 @@ namespace CYVENIA.Meteo.Container
 
             panel.Dock = DockStyle.Left;
             panel.Width = 320;
-            panel.HideButtonClock += (s, e) => panel.Hide();
+            panel.HideButtonClick += (s, e) => panel.Hide();
 
             Controls.Add(panel);
             Controls.Add(menu);

@@ -9,7 +9,7 @@ namespace CYVENIA.Meteo.Container
 {
     public partial class DeviceControlPanel : UserControl
     {
-        public event EventHandler HideButtonClock;
+        public event EventHandler HideButtonClick;
 
         public DeviceControlPanel()
         {
@@ -37,7 +37,7 @@ namespace CYVENIA.Meteo.Container
             // unsubscribe between the check and the call cannot null it.
             if (((MouseEventArgs)e).Button == MouseButtons.Left)
             {
-                EventHandler handler = this.HideButtonClock;
+                EventHandler handler = this.HideButtonClick;
                 if (handler != null)
                 {
                     handler(sender, e);
@@ -117,10 +117,10 @@ namespace CYVENIA.Meteo.Container
                 {
                     // Looked up by node Name key. Connections whose port is not present on this
                     // machine give null and are skipped.
-                    LinkTreeElement node2 = (LinkTreeElement)this.TreeConnectionView.Nodes[element.GetAttribute("name")]; // в дереве получаем узел по Name
-                    if (node2 != null)
+                    LinkTreeElement portNode = (LinkTreeElement)this.TreeConnectionView.Nodes[element.GetAttribute("name")]; // в дереве получаем узел по Name
+                    if (portNode != null)
                     {
-                        node2.LoadFromElement(element);
+                        portNode.LoadFromElement(element);
                     }
                 }
             }

@@ -121,19 +121,19 @@ namespace CYVENIA.Meteo.Container
                     // parse.
                     if (xmlElement != null) // загрузка состояния формы
                     {
-                        XmlElement element1 = (XmlElement)xmlElement.SelectSingleNode("Handler");
-                        if (element1 != null)
+                        XmlElement handlerElement = (XmlElement)xmlElement.SelectSingleNode("Handler");
+                        if (handlerElement != null)
                         {
-                            int a, b;
-                            if (int.TryParse(element1.GetAttribute("x"), out a) && int.TryParse(element1.GetAttribute("y"), out b))
+                            int x, y;
+                            if (int.TryParse(handlerElement.GetAttribute("x"), out x) && int.TryParse(handlerElement.GetAttribute("y"), out y))
                             {
-                                view.Location = new Point(a, b);
+                                view.Location = new Point(x, y);
                             }
 
-                            int c, d;
-                            if (int.TryParse(element1.GetAttribute("width"), out c) && int.TryParse(element1.GetAttribute("height"), out d))
+                            int width, height;
+                            if (int.TryParse(handlerElement.GetAttribute("width"), out width) && int.TryParse(handlerElement.GetAttribute("height"), out height))
                             {
-                                view.Size = new Size(c, d);
+                                view.Size = new Size(width, height);
                             }
                         }
                     }
