@@ -10,7 +10,7 @@ namespace CYVENIA.Chart
     {
 		double XStartPosition;
         double YStartPosition;
-        MouseEventArgs MouseDawnArgument;
+        MouseEventArgs MouseDownArgument;
         public myChart()
         {
             MouseWheel += myChart_MouseWheel; ;
@@ -44,7 +44,7 @@ namespace CYVENIA.Chart
                 // Pan distances in MouseMove are measured from this press point and from the view
                 // positions stored with it, not from the previous move, so they do not accumulate
                 // rounding.
-                MouseDawnArgument = e;
+                MouseDownArgument = e;
                 XStartPosition = ChartAreas[0].AxisX.ScaleView.Position;
                 YStartPosition = ChartAreas[0].AxisY.ScaleView.Position;
             }
@@ -55,8 +55,8 @@ namespace CYVENIA.Chart
             {
                 // Dragging right makes the difference negative, so the view scrolls toward lower
                 // values and the data follows the cursor.
-                var xf = (XFactor * (MouseDawnArgument.X - e.X));
-                var yf = (YFactor * (MouseDawnArgument.Y - e.Y));
+                var xf = (XFactor * (MouseDownArgument.X - e.X));
+                var yf = (YFactor * (MouseDownArgument.Y - e.Y));
                 yf = Math.Round(yf, 1);
                 ChartAreas[0].AxisX.ScaleView.Scroll(XStartPosition + xf);
                 ChartAreas[0].AxisY.ScaleView.Scroll(YStartPosition + yf);
@@ -100,39 +100,39 @@ namespace CYVENIA.Chart
             var oAxisYSview = ChartAreas[0].AxisY.ScaleView;
             // A NaN Position or Size means the axis is not zoomed, so the full view range stands
             // in for the current window.
-            var d1Min = double.IsNaN(oAxisXSview.Position) ? oAxisXSview.ViewMinimum : oAxisXSview.Position;
-            var d2Min = double.IsNaN(oAxisYSview.Position) ? oAxisYSview.ViewMinimum : oAxisYSview.Position;
-            var d1Dis = double.IsNaN(oAxisXSview.Size) ? oAxisXSview.ViewMaximum - oAxisXSview.ViewMinimum : oAxisXSview.Size;
-            var d2Dis = double.IsNaN(oAxisYSview.Size) ? oAxisYSview.ViewMaximum - oAxisYSview.ViewMinimum : oAxisYSview.Size;
-            var outerX = ChartAreas[0].AxisX.PixelPositionToValue(XPixelPosition);
-            var outerY = ChartAreas[0].AxisY.PixelPositionToValue(YPixelPosition);
+            var xPosition = double.IsNaN(oAxisXSview.Position) ? oAxisXSview.ViewMinimum : oAxisXSview.Position;
+            var yPosition = double.IsNaN(oAxisYSview.Position) ? oAxisYSview.ViewMinimum : oAxisYSview.Position;
+            var xSize = double.IsNaN(oAxisXSview.Size) ? oAxisXSview.ViewMaximum - oAxisXSview.ViewMinimum : oAxisXSview.Size;
+            var ySize = double.IsNaN(oAxisYSview.Size) ? oAxisYSview.ViewMaximum - oAxisYSview.ViewMinimum : oAxisYSview.Size;
+            var x = ChartAreas[0].AxisX.PixelPositionToValue(XPixelPosition);
+            var y = ChartAreas[0].AxisY.PixelPositionToValue(YPixelPosition);
             // Fraction of the window that lies left of (or below) the cursor, e.g. window 10..30
             // with cursor at 15 gives 0.25; keeping it after the resize keeps the point under the
             // cursor fixed.
-            var left = (outerX - d1Min) / d1Dis;
-            var left1 = (outerY - d2Min) / d2Dis;
+            var xPercent = (x - xPosition) / xSize;
+            var yPercent = (y - yPosition) / ySize;
             // Dividing by magnification above 1 shrinks the window (zoom in); 0.9 widens it by
             // about 11%.
-            d1Dis = d1Dis / magnification;
-            d2Dis = d2Dis / magnification;
-            var d1Min0 = ChartAreas[0].AxisX.Maximum - ChartAreas[0].AxisX.Minimum;
-            var d2Min0 = ChartAreas[0].AxisY.Maximum - ChartAreas[0].AxisY.Minimum;
+            xSize = xSize / magnification;
+            ySize = ySize / magnification;
+            var xRange = ChartAreas[0].AxisX.Maximum - ChartAreas[0].AxisX.Minimum;
+            var yRange = ChartAreas[0].AxisY.Maximum - ChartAreas[0].AxisY.Minimum;
             // If either axis would show more than its full Minimum..Maximum range, the view is
             // reset instead of zooming out past the data.
-            if ((d1Dis > d1Min0 || d2Dis > d2Min0))
+            if ((xSize > xRange || ySize > yRange))
                 this.InSize();
             else
             {
                 // New start is cursor value minus the same fraction of the new size, e.g. 15 -
                 // 0.25 * 20 = 10 after zooming out from size 10 to 20.
-                outerX -= left * d1Dis;
-                outerY -= left1 * d2Dis;
+                x -= xPercent * xSize;
+                y -= yPercent * ySize;
                 // Y size and start are rounded to one decimal, so the Y window moves in steps of
                 // 0.1.
-                d2Dis = Math.Round(d2Dis, 1);
-                outerY = Math.Round(outerY, 1);
-                oAxisXSview.Zoom(outerX, d1Dis, DateTimeIntervalType.Auto);
-                oAxisYSview.Zoom(outerY, d2Dis, DateTimeIntervalType.Auto);
+                ySize = Math.Round(ySize, 1);
+                y = Math.Round(y, 1);
+                oAxisXSview.Zoom(x, xSize, DateTimeIntervalType.Auto);
+                oAxisYSview.Zoom(y, ySize, DateTimeIntervalType.Auto);
             }
         }
         /// <summary>
@@ -144,28 +144,28 @@ namespace CYVENIA.Chart
             if (magnification < .125) throw new ArgumentOutOfRangeException("magnification");
             var oAxisXSview = ChartAreas[0].AxisX.ScaleView;
             var oAxisYSview = ChartAreas[0].AxisY.ScaleView;
-            var d1Min = double.IsNaN(oAxisXSview.Position) ? oAxisXSview.ViewMinimum : oAxisXSview.Position;
-            var d2Min = double.IsNaN(oAxisYSview.Position) ? oAxisYSview.ViewMinimum : oAxisYSview.Position;
-            var d1Dis = double.IsNaN(oAxisXSview.Size) ? oAxisXSview.ViewMaximum - oAxisXSview.ViewMinimum : oAxisXSview.Size;
-            var d2Dis = double.IsNaN(oAxisYSview.Size) ? oAxisYSview.ViewMaximum - oAxisYSview.ViewMinimum : oAxisYSview.Size;
+            var xPosition = double.IsNaN(oAxisXSview.Position) ? oAxisXSview.ViewMinimum : oAxisXSview.Position;
+            var yPosition = double.IsNaN(oAxisYSview.Position) ? oAxisYSview.ViewMinimum : oAxisYSview.Position;
+            var xSize = double.IsNaN(oAxisXSview.Size) ? oAxisXSview.ViewMaximum - oAxisXSview.ViewMinimum : oAxisXSview.Size;
+            var ySize = double.IsNaN(oAxisYSview.Size) ? oAxisYSview.ViewMaximum - oAxisYSview.ViewMinimum : oAxisYSview.Size;
             // This overload zooms around the centre of the current view instead of a pixel
             // position.
-            d1Min += d1Dis / 2;
-            d2Min += d2Dis / 2;
-            d1Dis = d1Dis / magnification;
-            d2Dis = d2Dis / magnification;
-            var d1Min0 = ChartAreas[0].AxisX.Maximum - ChartAreas[0].AxisX.Minimum;
-            var d2Min0 = ChartAreas[0].AxisY.Maximum - ChartAreas[0].AxisY.Minimum;
-            if ((d1Dis > d1Min0 || d2Dis > d2Min0))
+            xPosition += xSize / 2;
+            yPosition += ySize / 2;
+            xSize = xSize / magnification;
+            ySize = ySize / magnification;
+            var xRange = ChartAreas[0].AxisX.Maximum - ChartAreas[0].AxisX.Minimum;
+            var yRange = ChartAreas[0].AxisY.Maximum - ChartAreas[0].AxisY.Minimum;
+            if ((xSize > xRange || ySize > yRange))
                 this.InSize();
             else
             {
-                d1Min -= d1Dis / 2;
-                d2Min -= d2Dis / 2;
-                d2Dis = Math.Round(d2Dis, 1);
-                d2Min = Math.Round(d2Min, 1);
-                oAxisXSview.Zoom(d1Min, d1Dis, DateTimeIntervalType.Auto);
-                oAxisYSview.Zoom(d2Min, d2Dis, DateTimeIntervalType.Auto);
+                xPosition -= xSize / 2;
+                yPosition -= ySize / 2;
+                ySize = Math.Round(ySize, 1);
+                yPosition = Math.Round(yPosition, 1);
+                oAxisXSview.Zoom(xPosition, xSize, DateTimeIntervalType.Auto);
+                oAxisYSview.Zoom(yPosition, ySize, DateTimeIntervalType.Auto);
             }
         }
         /// <summary>

@@ -17,7 +17,7 @@ namespace CYVENIA.Chart
         /// Loads the manual from the Help resource bytes each time the form opens; LoadFile in
         /// RichText mode expects RTF and throws on non-RTF data.
         /// </summary>
-        private void D6435HelpForm_Load(object sender, EventArgs e)
+        private void HelpForm_Load(object sender, EventArgs e)
         {
             var ms = new MemoryStream(Resources.Help);
             richTextBox1.LoadFile(ms, RichTextBoxStreamType.RichText);
@@ -61,7 +61,7 @@ namespace CYVENIA.Chart
             this.MinimizeBox = false;
             this.Name = "HelpForm";
             this.Text = "Справка";
-            this.Load += new System.EventHandler(this.D6435HelpForm_Load);
+            this.Load += new System.EventHandler(this.HelpForm_Load);
             this.ResumeLayout(false);
         }
     }

@@ -9,7 +9,7 @@ namespace CYVENIA.Chart
     {
         double XStartPosition;
         double YStartPosition;
-        MouseEventArgs MouseDawnArgument;
+        MouseEventArgs MouseDownArgument;
 
         public myChart()
         {
@@ -72,7 +72,7 @@ namespace CYVENIA.Chart
         {
             if (e.Button == MouseButtons.Right)
             {
-                MouseDawnArgument = e;
+                MouseDownArgument = e;
                 XStartPosition = ChartAreas[0].AxisX.ScaleView.Position;
                 YStartPosition = ChartAreas[0].AxisY.ScaleView.Position;
             }
@@ -87,8 +87,8 @@ namespace CYVENIA.Chart
             {
                 // The offset is measured from the press point and added to the start position
                 // saved then, so repeated moves do not accumulate error.
-                double X = XFactor * (MouseDawnArgument.X - e.X);
-                double Y = YFactor * (MouseDawnArgument.Y - e.Y);
+                double X = XFactor * (MouseDownArgument.X - e.X);
+                double Y = YFactor * (MouseDownArgument.Y - e.Y);
 
                 Y = Math.Round(Y,1);
 
