@@ -154,7 +154,7 @@ namespace CYVENIA.Report
         public DataItem(DateTime date, string YamlLine)
         {
             Time = date + GetTime(YamlLine);
-            Status = GetSatus(YamlLine);
+            Status = GetStatus(YamlLine);
             Major = GetMajorValue(YamlLine);
             Minor1 = GetMinor1Value(YamlLine);
             Minor2 = GetMinor2Value(YamlLine);
@@ -189,7 +189,7 @@ namespace CYVENIA.Report
         public string Status { get; private set; }
         #endregion
 
-        #region Private methodsw
+        #region Private methods
         private static TimeSpan GetTime(string line)
         {
             // The first quoted text must parse as a TimeSpan such as 08:10:00; if there is no
@@ -198,7 +198,7 @@ namespace CYVENIA.Report
             var len = line.IndexOf('\'', index) - index;
             return TimeSpan.Parse(line.Substring(index, len));
         }
-        private static string GetSatus(string line)
+        private static string GetStatus(string line)
         {
             var index = line.IndexOf("State: '");
             // A match at position 0 is treated as missing; the status is the text up to the next
@@ -295,7 +295,7 @@ namespace CYVENIA.Report
         public DataItem_old(DateTime date, string YamlLine)
         {
             Time = date + GetTime(YamlLine);
-            Status = GetSatus(YamlLine);
+            Status = GetStatus(YamlLine);
             Major = GetMajorValue(YamlLine);
             Minor1 = GetMinor1Value(YamlLine);
             Minor2 = GetMinor2Value(YamlLine);
@@ -310,14 +310,14 @@ namespace CYVENIA.Report
         public string Status { get; private set; }
         #endregion
 
-        #region Private methodsw
+        #region Private methods
         private static TimeSpan GetTime(string line)
         {
             var index = line.IndexOf('\'') + 1;
             var len = line.IndexOf('\'', index) - index;
             return TimeSpan.Parse(line.Substring(index, len));
         }
-        private static string GetSatus(string line)
+        private static string GetStatus(string line)
         {
             var index = line.IndexOf("State: '");
             if (index > 0)
