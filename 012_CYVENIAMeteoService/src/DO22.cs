@@ -17,7 +17,7 @@ namespace CYVENIA.Meteo.Service
         public double CompensatedWeight { get; set; }
         public double RainPrecipitation { get; set; }
 
-        public byte FirstSeviceState { get; set; }
+        public byte FirstServiceState { get; set; }
         public byte SecondServiceState { get; set; }
 
         public DO22()
@@ -46,7 +46,7 @@ namespace CYVENIA.Meteo.Service
 
             if(packet.Length is 48)
             {
-                FirstSeviceState = packet[1];
+                FirstServiceState = packet[1];
                 SecondServiceState = packet[2];
                 UncompensatedWeight = Custom.GetDouble(packet, 4, 7, 2);
                 CompensatedWeight = Custom.GetDouble(packet, 12, 7, 2);

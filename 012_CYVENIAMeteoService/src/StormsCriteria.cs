@@ -36,12 +36,12 @@ namespace CYVENIA.Meteo.Service
 				throw new ArgumentNullException("criteria");
 			}
 			// "4.5;7;8.21;12.18".
-			string[] sttr = criteria.Split(new char[2] { ';', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] items = criteria.Split(new char[2] { ';', ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
-			thresholds = new double[sttr.Length];
-			for (int i = 0; i < sttr.Length; i++)
+			thresholds = new double[items.Length];
+			for (int i = 0; i < items.Length; i++)
 			{
-				if (!Double.TryParse(sttr[i], NumberStyles.Float, CultureInfo.InvariantCulture, out thresholds[i]))
+				if (!Double.TryParse(items[i], NumberStyles.Float, CultureInfo.InvariantCulture, out thresholds[i]))
 				{
 					throw new ArgumentException("criteria");
 				}
