@@ -29,7 +29,7 @@ namespace CYVENIA.Meteo.Service
             Array.Copy(packet, array, array.Length);
 
             // Byte 0 '2' marks this device; any other packet throws ArgumentOtherDeviceException.
-            if(array[0] == (byte)'2')
+            if(array[0] == '2')
             {
                 state = GetState(array[1]);
                 double speed = Custom.GetDouble(array, 2, 3, 1);
@@ -50,15 +50,15 @@ namespace CYVENIA.Meteo.Service
         {
             switch(s)
             {
-                case (byte)'0': return State.Correct;
-                case (byte)'1': return State.Incorrect;
-                case (byte)'2': return State.KilometersPerHour;
-                case (byte)'3': return State.Incorrect | State.KilometersPerHour;
-                case (byte)'4': return State.MilesPerHour;
-                case (byte)'5': return State.Incorrect | State.MilesPerHour;
-                case (byte)'6': return State.KilometersPerHour | State.MilesPerHour;
-                case (byte)'7': return State.Incorrect | State.KilometersPerHour | State.MilesPerHour;
-                case (byte)'8': return State.Knot;
+                case '0': return State.Correct;
+                case '1': return State.Incorrect;
+                case '2': return State.KilometersPerHour;
+                case '3': return State.Incorrect | State.KilometersPerHour;
+                case '4': return State.MilesPerHour;
+                case '5': return State.Incorrect | State.MilesPerHour;
+                case '6': return State.KilometersPerHour | State.MilesPerHour;
+                case '7': return State.Incorrect | State.KilometersPerHour | State.MilesPerHour;
+                case '8': return State.Knot;
                 default: return (State)s;
             }
         }
